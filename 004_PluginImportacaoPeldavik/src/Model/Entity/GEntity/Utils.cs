@@ -1,0 +1,150 @@
+using System;
+
+namespace PluginImportacaoPeldavik.Model.Entity.GEntity
+{
+    public static class Utils
+    {
+        public static string SubString(string Str, int Parte, string Separador)
+        {
+            string xStr;
+            int xCnt, i;
+            string Result = "";
+
+            if ((Str.IndexOf(Separador) == 0) || (Parte < 0))
+                return Result;
+
+            xStr = Str;
+            xCnt = 0;
+            i = Separador.Length;
+
+            while (xStr.IndexOf(Separador) != 0)
+            {
+                Result = xStr.Substring(xStr.IndexOf(Separador) - 1, 1);
+
+                if (Parte == xCnt)
+                    return Result;
+                xStr = xStr.Substring(xStr.Length, xStr.IndexOf(Separador) + i);
+                xCnt++;
+            }
+            Result = xStr;
+            if (Parte > xCnt)
+                Result = "";
+            return Result;
+        }
+
+        public static string GLatLngToString(GLatLng Pt)
+        {
+            string Result = Convert.ToDouble(Pt.Lat).ToString("0.000000") + ","
+                         + Convert.ToDouble(Pt.Lng).ToString("0.000000");
+
+            return Result;
+        }
+
+        public static string GLatLngToJSON(GLatLng Pt)
+        {
+            string Result = GLatLngToJSON(Pt.Lat, Pt.Lng);
+
+            return Result;
+        }
+
+        public static string GLatLngToJSON(double Lat, double Lng)
+        {
+            string Result = "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000") + ","
+                         + Convert.ToDouble(Lng).ToString("0.000000") + ")";
+            return Result;
+        }
+
+        /// <summary>
+        /// A point counts as unset when it is exactly 0,0 or outside valid latitude or longitude
+        /// ranges.
+        /// </summary>
+        public static bool GLatLngIsNull(GLatLng Pt)
+        {
+            bool Result = false;
+            if ((Pt.Lat == 0) && (Pt.Lng == 0))
+                Result = true;
+            else if ((Pt.Lat > 90) || (Pt.Lat < -90))
+                Result = true;
+            else if ((Pt.Lng > 180) || (Pt.Lng < -180))
+                Result = true;
+            return Result;
+        }
+
+        public static double DistanciaLatLng(GLatLng P1, GLatLng P2)
+        {
+            // DistanciaPontosGPS takes longitude before latitude, hence the swapped order.
+            var Result = DistanciaGPS.DistanciaPontosGPS((Double)P1.Lng, (Double)P1.Lat, (Double)P2.Lng, (Double)P2.Lat);
+            return Result;
+        }
+
+        public static double DistanciaLatLng(double Lat1, double Lng1, double Lat2, double Lng2)
+        {
+            var Result = DistanciaGPS.DistanciaPontosGPS((Double)Lng1, (Double)Lat1, (Double)Lng2, (Double)Lat2);
+            return Result;
+        }
+
+        public static double DistanciaLatLng_Int(Int32 Lat1, Int32 Lng1, Int32 Lat2, Int32 Lng2)
+        {
+            // Integer inputs are millionths of a degree, as stored in the database.
+            var Result = DistanciaGPS.DistanciaPontosGPS((Double)Lng1 / 1000000D, (Double)Lat1 / 1000000D, (Double)Lng2 / 1000000D, (Double)Lat2 / 1000000D);
+            return Result;
+        }
+
+        public static double DistanciaRetaPonto(GLatLng ptr1, GLatLng ptr2, GLatLng Point)
+        {
+            double yy;
+            double b, c, zz;
+            double Dist;
+
+            yy = (ptr2.Lat - (ptr2.Lng * ptr1.Lat / ptr1.Lng)) / (1 - (ptr2.Lng / (ptr1.Lng)));
+            b = (ptr1.Lat / ptr1.Lng) - (yy / ptr1.Lng);
+            c = (b * Point.Lng) - Point.Lat + yy;
+            if (c < 0)
+            {
+                c = -1 * c;
+            }
+
+            zz = c / Math.Pow(b * b + 1, 2);
+            Dist = (zz / 180) * Math.PI * 6371;
+            return Dist;
+        }
+
+        /// <summary>
+        /// Distance in metres from Point to the segment ptr1-ptr2. The projection t is computed in
+        /// flat degree space: below 0 uses ptr1, above 1 uses ptr2, otherwise the foot of the
+        /// perpendicular.
+        /// </summary>
+        public static double DistanciaRetaPontoNew(GLatLng ptr1, GLatLng ptr2, GLatLng Point)
+        {
+            var h1 = (Double)ptr2.Lng - (Double)ptr1.Lng;
+            var h2 = (Double)ptr2.Lat - (Double)ptr1.Lat;
+            var t = ((Double)Point.Lng - (Double)ptr1.Lng) * h1;
+            t += ((Double)Point.Lat - (Double)ptr1.Lat) * h2;
+            if ((h1 * h1 + h2 * h2) > 0)
+                t /= h1 * h1 + h2 * h2;
+            else
+                t = -1;
+            GLatLng Pf;
+            Double Dist;
+            if (t < 0)
+            {
+                Dist = DistanciaGPS.DistanciaPontosGPS((Double)ptr1.Lng, (Double)ptr1.Lat,
+                    (Double)Point.Lng, (Double)Point.Lat);
+            }
+            else if (t > 1)
+            {
+                Dist = DistanciaGPS.DistanciaPontosGPS((Double)ptr2.Lng, (Double)ptr2.Lat,
+                    (Double)Point.Lng, (Double)Point.Lat);
+            }
+            else
+            {
+                Pf = new GLatLng();
+                Pf.Lng = (Double)ptr1.Lng + t * h1;
+                Pf.Lat = (Double)ptr1.Lat + t * h2;
+                Dist = DistanciaGPS.DistanciaPontosGPS((Double)Pf.Lng, (Double)Pf.Lat,
+                    (Double)Point.Lng, (Double)Point.Lat);
+            }
+            return Dist;
+        }
+    }
+}
