@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Importador.Common;
 using PluginFuncaoBrirobex.Plugin;
-using PluginImportacaoPeldavik;
+using NHibernateConfig = PluginImportacaoPeldavik.NHibernateConfig;
 
 namespace PluginFuncaoBrirobex.Model
 {

@@ -6,7 +6,7 @@ using ImportadorDA.Model;
 using TabelasVerticais.Entity;
 using TabelasVerticais.API;
 using ImportadorDA.Model.Entity;
-using ImportadorDA.Model.Sql_Fb_Pg_Import;
+using ImportadorTabVertRepositorio = ImportadorDA.Model.Sql_Fb_Pg_Import.ImportadorTabVertRepositorio;
 
 namespace ImportadorDA.Controller
 {

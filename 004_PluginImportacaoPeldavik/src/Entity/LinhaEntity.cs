@@ -136,16 +136,15 @@ namespace PluginImportacaoPeldavik.Entity
                 var dados = this.Registro.ValoresNome;
                 // A missing AVULSO counts as "F". Only an exact "T" makes the record standalone.
                 this.Avulso = "T".Equals(dados.GetValue("AVULSO", "F"));
-                var config = Config.Configuracao.ImportacaoController;
                 // The padding must run before the keys and header read these fields. For example,
                 // with a pad of 3, table "7" becomes "007".
-                if (config.AjustarChaves)
+                if (Config.Configuracao.ImportacaoController.AjustarChaves)
                 {
                     dados["CODIGOLINHA"] = (dados["CODIGOLINHA"]).PadLeft(Config.Configuracao.PadTabelas, '0');
                     dados["CODIGOTABELA"] = (dados["CODIGOTABELA"]).PadLeft(3, '0');
                 }
                 dados["CHAVELINHA"] = dados["CODIGOLINHA"];
-                if (config.UsarJornadaComoTabela)
+                if (Config.Configuracao.ImportacaoController.UsarJornadaComoTabela)
                     dados["CHAVETABELA"] = this.Avulso ? dados["SERVICOORIGEM"] : dados["CODIGOJORNADA"];
                 else
                     dados["CHAVETABELA"] = dados["CODIGOTABELA"];

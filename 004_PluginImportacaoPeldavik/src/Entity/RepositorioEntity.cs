@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TabelasVerticais.API;
 using TabelasVerticais.Entity;
-using TabelasVerticais.Utils;
 using PluginImportacaoPeldavik.Config;
 using PluginImportacaoPeldavik.Model.Entity;
 using PluginImportacaoPeldavik.Extender;

@@ -10,6 +10,14 @@ namespace PluginImportacaoPeldavik.Model {
     /// </summary>
     public static class Sql_Fb_Pg_PluginPeldavik {
 
+        public static class Forma {
+
+            /// <summary>
+            /// formas.tipo: a polygon, a route (polyline) or a circle around the centre.
+            /// </summary>
+            public enum TFormas { Regiao = 1, Rota = 2, Raio = 3 }
+        }
+
         public static class TabelaVerticalRegistrosTabela {
 
             public static string Increment {

@@ -1,6 +1,6 @@
 using FluentNHibernate.Mapping;
 using ImportadorDA.Model.Entity;
-using Sql_Fb_Pg_Import;
+using ImportadorTerminaisData = ImportadorDA.Model.Sql_Fb_Pg_Import.ImportadorTerminaisData;
 
 namespace ImportadorDA.Model.EntityMapping
 {

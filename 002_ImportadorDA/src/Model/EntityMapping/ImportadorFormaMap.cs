@@ -1,6 +1,6 @@
 using FluentNHibernate.Mapping;
 using ImportadorDA.Model.Entity;
-using Sql_Fb_Pg_Import;
+using static ImportadorDA.Model.Sql_Fb_Pg_Import;
 
 namespace ImportadorDA.Model.EntityMapping
 {

@@ -7,6 +7,7 @@ using PluginImportacaoPeldavik.Entity;
 using PluginImportacaoPeldavik.Extender;
 using PluginImportacaoPeldavik.Config;
 using PluginImportacaoPeldavik.Model.Entity;
+using GEntity = PluginImportacaoPeldavik.Model.Entity.GEntity;
 using PluginImportacaoPeldavik.Enum;
 using TabelasVerticais.API;
 

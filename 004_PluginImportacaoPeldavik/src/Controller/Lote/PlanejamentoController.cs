@@ -686,11 +686,11 @@ namespace PluginImportacaoPeldavik.Controller.Lote
             entLinha = m_Indice.IndiceLinhasRepositorio.GetValue(linha.ChaveLinha, (RepositorioEntity)null)
                         ?? CriarEntidadeLinhaObj(linha, pendencias);
 
-            if (Configuracao.ImportacaoController.NivelPlanejamento >= PlanejamentoEstruturado.Tabela)
+            if (Configuracao.ImportacaoController.NivelPlanejamento >= NivelPlanejamento.Tabela)
                 entTabela = m_Indice.IndiceLinhasRepositorio.GetValue(linha.ChaveTabela, (RepositorioEntity)null)
                             ?? CriarEntidadeTabela(linha, entLinha, pendencias);
 
-            if (Configuracao.ImportacaoController.NivelPlanejamento >= PlanejamentoEstruturado.Jornada)
+            if (Configuracao.ImportacaoController.NivelPlanejamento >= NivelPlanejamento.Jornada)
                 entJornada = m_Indice.IndiceLinhasRepositorio.GetValue(linha.ChaveJornada, (RepositorioEntity)null)
                              ?? CriarEntidadeJornada(linha, entTabela, pendencias);
 

@@ -1,6 +1,5 @@
 using FluentNHibernate.Mapping;
 using PluginImportacaoPeldavik.Model.Entity;
-using SharedLibrary.Helpers;
 
 namespace PluginImportacaoPeldavik.Model.EntityMap
 {

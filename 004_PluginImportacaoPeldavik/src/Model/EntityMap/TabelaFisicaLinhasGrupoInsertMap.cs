@@ -1,8 +1,6 @@
 using FluentNHibernate.Mapping;
 using Newtonsoft.Json;
 using PluginImportacaoPeldavik.Model.Entity;
-using SharedLibrary.Connection;
-using SharedLibrary.Helpers;
 
 namespace PluginImportacaoPeldavik.Model.EntityMap
 {

@@ -1,5 +1,4 @@
 using FluentNHibernate.Mapping;
-using SharedLibrary.Connection;
 using Newtonsoft.Json;
 using PluginImportacaoPeldavik.Model.Entity;
 
