@@ -2,9 +2,12 @@
 // serve. Written from its one caller (ServicoController.AdicionarSingleFile): an endpoint
 // behaviour whose SingleFile puts the XSD schemas inside the one WSDL document.
 using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using ServiceDescription = System.Web.Services.Description.ServiceDescription;
 using System.ServiceModel.Dispatcher;
+using System.Web.Services.Description;
 using System.Xml.Schema;
 
 namespace WCFExtras.Wsdl
@@ -22,32 +25,53 @@ namespace WCFExtras.Wsdl
 
         public void ExportEndpoint(WsdlExporter exporter, WsdlEndpointConversionContext context)
         {
-            if (!SingleFile)
+            if (SingleFile)
+                Achatar(exporter.GeneratedWsdlDocuments.Cast<ServiceDescription>(), exporter.GeneratedXmlSchemas.Schemas().Cast<XmlSchema>());
+        }
+
+        /// <summary>
+        /// Mono builds the metadata when the host opens and does not call ExportEndpoint, so the
+        /// documents are flattened here, once they exist.
+        /// </summary>
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            var host = endpointDispatcher.ChannelDispatcher.Host;
+            var metadados = host == null ? null : host.Extensions.Find<ServiceMetadataExtension>();
+            if (!SingleFile || metadados == null || metadados.Metadata == null)
                 return;
-            XmlSchemaSet esquemas = exporter.GeneratedXmlSchemas;
-            foreach (System.Web.Services.Description.ServiceDescription wsdl in exporter.GeneratedWsdlDocuments)
+            var secoes = metadados.Metadata.MetadataSections.Select(x => x.Metadata).ToList();
+            Achatar(secoes.OfType<ServiceDescription>(), secoes.OfType<XmlSchema>());
+        }
+
+        /// <summary>
+        /// Each WSDL document gets, in its types, the schemas it imports (and theirs), with no
+        /// xsd:import left to fetch.
+        /// </summary>
+        private static void Achatar(IEnumerable<ServiceDescription> documentos, IEnumerable<XmlSchema> esquemas)
+        {
+            var todos = esquemas.ToList();
+            foreach (ServiceDescription wsdl in documentos.ToList())
             {
                 var incluidos = new List<XmlSchema>();
                 foreach (XmlSchema esquema in wsdl.Types.Schemas)
-                    Incluir(esquema, esquemas, incluidos);
+                    Incluir(esquema, todos, incluidos);
                 wsdl.Types.Schemas.Clear();
                 foreach (XmlSchema esquema in incluidos)
                 {
                     for (int i = esquema.Includes.Count - 1; i >= 0; i--)
-                    {
-                        var import = esquema.Includes[i] as XmlSchemaImport;
-                        if (import != null)
-                            import.SchemaLocation = null;
-                    }
-                    wsdl.Types.Schemas.Add(esquema);
+                        if (esquema.Includes[i] is XmlSchemaImport)
+                            esquema.Includes.RemoveAt(i);
+                    // The wrapper that only imported the others is left out.
+                    if (esquema.Items.Count > 0)
+                        wsdl.Types.Schemas.Add(esquema);
                 }
             }
         }
 
         /// <summary>
-        /// The schema and, depth first, every schema it imports from the set.
+        /// The schema and, depth first, every schema it imports.
         /// </summary>
-        private static void Incluir(XmlSchema esquema, XmlSchemaSet esquemas, List<XmlSchema> incluidos)
+        private static void Incluir(XmlSchema esquema, List<XmlSchema> todos, List<XmlSchema> incluidos)
         {
             if (incluidos.Contains(esquema))
                 return;
@@ -57,8 +81,8 @@ namespace WCFExtras.Wsdl
                 var import = item as XmlSchemaImport;
                 if (import == null)
                     continue;
-                foreach (XmlSchema importado in esquemas.Schemas(import.Namespace))
-                    Incluir(importado, esquemas, incluidos);
+                foreach (XmlSchema importado in todos.Where(x => x.TargetNamespace == import.Namespace))
+                    Incluir(importado, todos, incluidos);
             }
         }
 
@@ -67,10 +91,6 @@ namespace WCFExtras.Wsdl
         }
 
         public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
-        {
-        }
-
-        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
         {
         }
 

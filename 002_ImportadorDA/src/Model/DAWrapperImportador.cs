@@ -305,9 +305,11 @@ namespace ImportadorDA.Model
 				return;
 			}
 			
+			// Each field keeps the code the controller gave it: the first field's code is the
+			// group code, and the details' codigo_pk_pai point at those codes.
 			foreach (var registroCampo in registro.Registros)
 			{
-				m_ConexaoFisica.Save(registroCampo.Entidade);
+				m_ConexaoFisica.Save(registroCampo.Entidade, ((ImportadorEntidade)registroCampo.Entidade).Codigo);
 			}
 		}
 
@@ -532,7 +534,7 @@ namespace ImportadorDA.Model
 		/// </summary>
 		public LoteEntity CarregarLote(int codigoLote, bool codigoDalnolia)
 		{
-			var registros = SelectSqlNoMap<ImportadorLote>(Sql_Fb_Pg_Import.ImportadorLote.Sql, new { codigoLote, codigoDalnolia = codigoDalnolia?1:0, empresa = Configuracao.CodigoEmpresa }).ToList();
+			var registros = SelectSqlNoMap<ImportadorLote>(Sql_Fb_Pg_Import.ImportadorLote.Sql, new { codigoinlog = codigoDalnolia?1:0, codigo = codigoLote, codigo_empresa = Configuracao.CodigoEmpresa }).ToList();
 			if (registros.Count == 0)
 				return null;
 			
@@ -562,7 +564,7 @@ namespace ImportadorDA.Model
 		/// </summary>
 		public List<LoteEntity> CarregarLotes(DateTime data)
 		{
-			var lotes = SelectSqlNoMap<ImportadorLotesData>(Sql_Fb_Pg_Import.ImportadorLotesData.Sql, new { dataInicio = data.Date, dataFim = data.Date.AddDays(1), empresa = Configuracao.CodigoEmpresa }).ToList();
+			var lotes = SelectSqlNoMap<ImportadorLotesData>(Sql_Fb_Pg_Import.ImportadorLotesData.Sql, new { codigo_empresa = Configuracao.CodigoEmpresa, datainicial = data.Date, datafinal = data.Date.AddDays(1) }).ToList();
 			var retorno = new List<LoteEntity>();
 			if (lotes.Count == 0)
 				return retorno;

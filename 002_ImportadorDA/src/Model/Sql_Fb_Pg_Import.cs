@@ -154,7 +154,7 @@ namespace ImportadorDA.Model
             {
                 get 
                 { 
-                    return (CommonConfig.bd.isFirebird) ? "GEN_TAB_VERT_REPOSITORIO" : "SEQ_TAB_VERT_REPOSITORIO";               
+                    return (CommonConfig.bd.isFirebird) ? "GEN_TAB_VERT_REPOSITORIO" : "SEQ_TAB_VERT_REPOSITORIO_CODIGO";               
                 }
             }
 
@@ -162,9 +162,8 @@ namespace ImportadorDA.Model
             {
                 get
                 {
-                    // "first (1)" is Firebird syntax for taking a single row; PostgreSQL does not
-                    // accept it, and there is no engine branch here as in the Increment
-                    // properties.
+                    // "first (1)" is Firebird syntax for taking a single row; PostgreSQL takes
+                    // "limit 1" instead.
                     string s = @"
                     select first (1)
                         tvr.codigo_grupo,
@@ -178,6 +177,8 @@ namespace ImportadorDA.Model
                         and tvr.valor_string = :codigo_terminal
                     ";
 
+                    if (!CommonConfig.bd.isFirebird)
+                        s = s.Replace("select first (1)", "select") + " limit 1";
                     return s;
                 }
             }
