@@ -29,9 +29,8 @@ CREATE SEQUENCE seq_linhas_enlaces                    START 1 INCREMENT 2;  -- 0
 CREATE SEQUENCE seq_linhas_enlaces_codigo             START 2 INCREMENT 2;  -- 004 TabelaFisicaEnlacesMap
 CREATE SEQUENCE seq_linhas_enlaces_itinerarios        START 1 INCREMENT 2;  -- 002 ImportadorLinhaEnlaceItinerarioMap
 CREATE SEQUENCE seq_linhas_enlaces_itinerario_codigo  START 2 INCREMENT 2;  -- 004 TabelaFisicaEnlacesItinerariosMap
-CREATE SEQUENCE seq_tab_vert_repositorio              START 1 INCREMENT 2;  -- 002 ImportadorEntidadeMap
-CREATE SEQUENCE seq_tab_vert_repositorio_codigo       START 2 INCREMENT 2;  -- 002 group codes, 004 repository codes
 
+CREATE SEQUENCE seq_tab_vert_repositorio_codigo;        -- 002 and 004 repository and group codes (one generator on Firebird)
 CREATE SEQUENCE seq_integracao_controle_codigo;
 CREATE SEQUENCE seq_integracao_tabelas_codigo;
 CREATE SEQUENCE seq_integracao_logs_codigo;

@@ -717,8 +717,6 @@ namespace ImportadorDA.Controller
 
                     registroReal.Registros.Add(campoReal);
 
-                    empty = false;
-
                     if (!registroReal.Tabela.Fisica)
                     {
 
@@ -769,6 +767,8 @@ namespace ImportadorDA.Controller
                             mensagens.Add("O lote não contém um registro mestre para o registro de detalhe " + m_RegistroAtual.ToString() + " da tabela " + tabela.Descricao + ".");
                         }
                     }
+
+                    empty = false;
 
                 }
                 catch (Exception ex)
