@@ -132,7 +132,8 @@ namespace TabelasVerticais.API
 
         /// <summary>
         /// Does nothing when the condition holds; otherwise writes the message to the assertion
-        /// log and throws AssertException with it.
+        /// log and, inside a BeginAssert context, throws AssertException with it, which ends the
+        /// record. Outside one the failed assertion is only logged.
         /// </summary>
         public static void Assert(bool condicao, string mensagem)
         {
@@ -142,7 +143,8 @@ namespace TabelasVerticais.API
             foreach (var logger in Destinos())
                 logger.Assert(Formatar(LogLevel.Error, texto));
             Escrever(LogLevel.Error, texto);
-            throw new AssertException(mensagem);
+            if (s_ContextoAssert != null)
+                throw new AssertException(mensagem);
         }
 
         private static ILogger[] Destinos()
