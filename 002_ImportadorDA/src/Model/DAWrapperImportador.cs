@@ -710,11 +710,11 @@ namespace ImportadorDA.Model
 		/// Reads one batch's rows from the physical table, named Descricao + "__" + CodigoTipo.
 		/// Each field is read from column Descricao + "__C", in the order of tabela.Campos. For
 		/// example, table "LINHA" with CodigoTipo 3 and field "NOME" gives SELECT CODIGO,
-		/// CODIGO_CONTROLE,NOME__C FROM LINHA__3.
+		/// CODIGO_CONTROLE,NOME__C FROM LINHA__3. A null lote reads every row (reference tables).
 		/// </summary>
 		public List<TabelasVerticais.Entity.RegistroHorizontalEntity> CarregarTabelaFisica( TabelasVerticais.Entity.TabelaEntity tabela, LoteEntity lote )
 		{
-			Logger.Start( this, "CarregarTabelaFisica(" + tabela.Codigo + ", " + lote.Codigo + ")" );
+			Logger.Start( this, "CarregarTabelaFisica(" + tabela.Codigo + ", " + (lote == null ? "null" : lote.Codigo.ToString()) + ")" );
 			try
 			{
 				var retorno = new List<RegistroHorizontalEntity>();
@@ -726,7 +726,7 @@ namespace ImportadorDA.Model
 				}
 				sb.Append(" FROM ");
 				sb.Append(tabela.Descricao + "__" + tabela.CodigoTipo);
-				sb.Append(" WHERE CODIGO_CONTROLE=" + lote.Codigo );
+				if (lote != null) sb.Append(" WHERE CODIGO_CONTROLE=" + lote.Codigo );
 				sb.Append(" ORDER BY CODIGO " );
 				
 
