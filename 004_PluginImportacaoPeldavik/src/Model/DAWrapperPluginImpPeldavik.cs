@@ -343,7 +343,7 @@ namespace PluginImportacaoPeldavik.Model
                                                                                        linha = registro.ValoresNome["CODIGOLINHA"],
                                                                                        tabela = registro.ValoresNome["CODIGOTABELA"],
                                                                                        jornada = registro.ValoresNome["CODIGOJORNADA"],
-                                                                                       execucao = registro.ValoresNome["DATAEXECUCAO"].Split(' ')[0]
+                                                                                       execucao = DateTime.Parse(registro.ValoresNome["DATAEXECUCAO"]).Date
                                                                                    });
             // When the GMT query gives no arrival time, or gives DateTime.MinValue, the query
             // without time zone is used instead. Its result is returned as it comes.
@@ -356,7 +356,7 @@ namespace PluginImportacaoPeldavik.Model
                                                                                        linha = registro.ValoresNome["CODIGOLINHA"],
                                                                                        tabela = registro.ValoresNome["CODIGOTABELA"],
                                                                                        jornada = registro.ValoresNome["CODIGOJORNADA"],
-                                                                                       execucao = registro.ValoresNome["DATAEXECUCAO"].Split(' ')[0]
+                                                                                       execucao = DateTime.Parse(registro.ValoresNome["DATAEXECUCAO"]).Date
                                                                                    });
             }
             return horario;
