@@ -94,6 +94,18 @@ namespace Importador.Tests
         /// </summary>
         public static void Definir(string chave, string valor)
         {
+            // Mono builds a new collection from the appSettings section on every read of
+            // AppSettings, so there the cached section itself is changed.
+            object sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema, null) as System.Configuration.Configuration;
+            if (configuracao != null)
+            {
+                var secao = (AppSettingsSection)configuracao.GetSection("appSettings");
+                secao.Settings.Remove(chave);
+                if (valor != null)
+                    secao.Settings.Add(chave, valor);
+                return;
+            }
             NameValueCollection settings = ConfigurationManager.AppSettings;
             var campo = typeof(NameObjectCollectionBase).GetField("_readOnly", BindingFlags.NonPublic | BindingFlags.Instance)
                      ?? typeof(NameObjectCollectionBase).GetField("readOnly", BindingFlags.NonPublic | BindingFlags.Instance);
