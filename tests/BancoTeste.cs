@@ -114,16 +114,6 @@ namespace Importador.Tests
                 settings.Remove(chave);
             else
                 settings[chave] = valor;
-            // Under Mono each read of AppSettings is a new copy of the loaded configuration's
-            // section, so the value is changed in that section too.
-            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) as Configuration;
-            if (configuracao != null)
-            {
-                configuracao.AppSettings.Settings.Remove(chave);
-                if (valor != null)
-                    configuracao.AppSettings.Settings.Add(chave, valor);
-            }
         }
     }
 }
