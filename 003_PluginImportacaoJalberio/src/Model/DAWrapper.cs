@@ -1,7 +1,15 @@
+using Importador.Common;
+using Importador.Common.Sql_Fb_Pg;
+using NHibernate;
+using PluginImportacaoJalberio.Config;
 using PluginImportacaoJalberio.Entity;
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using TabelasVerticais.API;
 using TabelasVerticais.Entity;
+using NHibernateConfig = PluginImportacaoPeldavik.NHibernateConfig;
 
 
 namespace PluginImportacaoJalberio.Model
@@ -10,9 +18,11 @@ namespace PluginImportacaoJalberio.Model
     /// Lazily created singleton. The check-then-assign in Instancia is not synchronized.
     /// </summary>
     public class DAWrapper
-        : IProvedorDAO
+        : RepositoryNHibernate, IProvedorDAO
     {
         private static DAWrapper s_Instancia;
+        private ISession m_Sessao;
+        private ITransaction m_Transacao;
 
         public static DAWrapper Instancia
         {
@@ -26,55 +36,202 @@ namespace PluginImportacaoJalberio.Model
         }
 
         /// <summary>
+        /// As in 001, sessions come from 004's factory (the same database, CommonConfig.bd); only
+        /// native SQL is used, so no maps of this plug-in are needed.
+        /// </summary>
+        public override ISession NewSession
+        {
+            get { return NHibernateConfig.PluginImpPeldavikSessionFactory.AbrirSession(); }
+        }
+
+        /// <summary>
         /// The controller iterates the result directly, so a null list here ends the batch with
         /// ProcessarLote returning false.
         /// </summary>
         public List<RegistroHorizontalEntity> CarregarRegistros(TabelaEntity tabela, int codigoLote)
         {
-            return null;
+            // Tabelas físicas são carregadas pelo host.
+            if (tabela.Fisica)
+                return PluginHost.Host.CarregarTabelaFisica(tabela, new LoteEntity() { Codigo = codigoLote });
+
+            string sql = @"
+                select
+                    tvr.codigo, tvr.codigo_controle, tvr.codigo_grupo, tvr.codigo_pk_pai, tvr.codigo_campo, tvr.codigo_tabela,
+                    tvr.valor_string, tvr.valor_inteiro, tvr.valor_float, tvr.valor_datetime, tvr.apagado
+                from
+                    tab_vert_repositorio tvr
+                where
+                    tvr.codigo_tabela = :codigo_tabela
+                    and tvr.codigo_controle = :codigo_controle
+                    and tvr.apagado = 'F'
+                order by
+                    tvr.codigo_grupo, tvr.codigo";
+
+            var registros = SelectSqlNoMap<TabelaVerticalRegistrosLote>(sql,
+                new { codigo_tabela = tabela.Codigo, codigo_controle = codigoLote }).ToList();
+
+            // Um registro horizontal por grupo, na ordem em que o grupo aparece; todo campo da
+            // tabela tem uma entrada em ValoresNome (null quando não veio valor).
+            var linhas = new List<RegistroHorizontalEntity>();
+            var porGrupo = new Dictionary<int, RegistroHorizontalEntity>();
+            foreach (var registro in registros)
+            {
+                RegistroHorizontalEntity linha;
+                if (!porGrupo.TryGetValue(registro.CODIGO_GRUPO.Value, out linha))
+                {
+                    linha = new RegistroHorizontalEntity() { Tabela = tabela, CodigoGrupo = registro.CODIGO_GRUPO.Value, CodigoControle = registro.CODIGO_CONTROLE };
+                    tabela.Campos.ForEach(c => linha.ValoresNome[c.Descricao] = null);
+                    porGrupo[linha.CodigoGrupo] = linha;
+                    linhas.Add(linha);
+                }
+
+                CampoEntity campo = tabela.Campos.FirstOrDefault(c => c.Codigo == registro.CODIGO_CAMPO);
+                if (campo == null)
+                    continue;
+
+                RegistroCampoEntity registroCampo = new RegistroCampoEntity() { Codigo = registro.CODIGO, Campo = campo, Registro = linha, Entidade = registro };
+                linha.ValoresNome[campo.Descricao] = registroCampo.Valor;
+                linha.Registros.Add(registroCampo);
+            }
+
+            return linhas;
         }
 
         public int? CarregarCodigoOperacao(string descricaoOperacao)
         {
-            return null;
+            string sql = @"
+                select o.codigo from operacoes o
+                where o.descricao = :descricao and o.codigoempresa = :codigo_empresa and o.apagado = 'F'";
+
+            TabelaFisicaRecuperarCodigoOperacao operacao = SelectSqlUniqueResult<TabelaFisicaRecuperarCodigoOperacao>(sql,
+                new { descricao = descricaoOperacao, codigo_empresa = Configuracao.CodigoEmpresa });
+
+            return operacao == null ? (int?)null : operacao.CODIGO;
         }
 
         public int? CarregarCodigoVeiculo(string placaVeiculo)
         {
-            return null;
+            string sql = @"
+                select v.codigo from veiculos v
+                where v.placa = :placa and v.codigoempresa = :codigo_empresa and v.apagado = 'F'";
+
+            TabelaFisicaRecuperarCodigoVeiculo veiculo = SelectSqlUniqueResult<TabelaFisicaRecuperarCodigoVeiculo>(sql,
+                new { placa = placaVeiculo, codigo_empresa = Configuracao.CodigoEmpresa });
+
+            return veiculo == null ? (int?)null : veiculo.CODIGO;
         }
 
+        /// <summary>
+        /// O modelo pertence à macro (macros_arvore, pela descrição) da árvore da operação (pela
+        /// descrição) e tem o campo de referência informado.
+        /// </summary>
         public TabelaFisica_MACROS_TABELA_DINAMICA CarregarMacrosTabelasDinamicas(string descOperacao, string campoReferencia, string descMacro)
         {
-            return null;
+            string sql = @"
+                select mtd.* from macros_tabela_dinamica mtd
+                    inner join macros_arvore ma on ma.codigo = mtd.codigo_macro_arvore
+                    inner join operacoes o on o.codigo = ma.codigo_operacao
+                where
+                    o.descricao = :desc_operacao
+                    and o.codigoempresa = :codigo_empresa
+                    and o.apagado = 'F'
+                    and mtd.descricao_campo_referencia = :campo_referencia
+                    and ma.descricao = :desc_macro
+                order by mtd.codigo";
+
+            return SelectSqlUniqueResult<TabelaFisica_MACROS_TABELA_DINAMICA>(sql,
+                new { desc_operacao = descOperacao, codigo_empresa = Configuracao.CodigoEmpresa, campo_referencia = campoReferencia, desc_macro = descMacro });
         }
 
+        /// <summary>
+        /// Uma sessão e uma transação por veículo; as inserções usam esta sessão.
+        /// </summary>
         public void IniciarTransacao()
         {
+            CancelarTransacao();
+            m_Sessao = NewSession;
+            m_Transacao = m_Sessao.BeginTransaction(IsolationLevel.ReadCommitted);
         }
 
         public void AplicarTransacao()
         {
+            m_Transacao.Commit();
+            FecharSessao();
         }
         
         public void CancelarTransacao()
         {
+            if (m_Transacao != null && m_Transacao.IsActive)
+                m_Transacao.Rollback();
+            FecharSessao();
+        }
+
+        private void FecharSessao()
+        {
+            if (m_Sessao != null)
+                m_Sessao.Dispose();
+            m_Sessao = null;
+            m_Transacao = null;
+        }
+
+        /// <summary>
+        /// Cada :param recebe a propriedade de mesmo nome (sem diferenciar maiúsculas) da linha.
+        /// </summary>
+        private void Inserir(string sql, object linha)
+        {
+            IQuery query = m_Sessao.CreateSQLQuery(sql);
+            foreach (string nome in query.NamedParameters)
+            {
+                var propriedade = linha.GetType().GetProperties().First(p => string.Equals(p.Name, nome, StringComparison.OrdinalIgnoreCase));
+                Type tipo = Nullable.GetUnderlyingType(propriedade.PropertyType) ?? propriedade.PropertyType;
+                query.SetParameter(nome, propriedade.GetValue(linha, null), NHibernateUtil.GuessType(tipo));
+            }
+            query.ExecuteUpdate();
         }
 
         public void Inserir_TABELAS_DINAMICAS_ITINERARIO(TabelaFisica_TABELAS_DINAMICAS_ITINERARIO tab_din_itinerario) 
         {
+            Inserir(@"
+                insert into tabelas_dinamicas_itinerario
+                    (codigo, identificador_itinerario, descricao_itinerario, status, datahora_geracao, situacao_atual, operacao, periodo_exe_rota_ini, periodo_exe_rota_fim)
+                values
+                    (:codigo, :identificador_itinerario, :descricao_itinerario, :status, :datahora_geracao, :situacao_atual, :operacao, :periodo_exe_rota_ini, :periodo_exe_rota_fim)",
+                tab_din_itinerario);
         }
 
+        /// <summary>
+        /// O controller não define CODIGO desta linha: o valor padrão da coluna o fornece.
+        /// </summary>
         public void Inserir_TABELAS_DINAMICAS_VEICULO(TabelaFisica_TABELAS_DINAMICAS_VEICULOS tab_din_veiculo)
         {
+            Inserir(@"
+                insert into tabelas_dinamicas_veiculos
+                    (codigo_veiculo, ativo, codigo_itinerario)
+                values
+                    (:codigo_veiculo, :ativo, :codigo_itinerario)",
+                tab_din_veiculo);
         }
 
         public void Inserir_TABELAS_DINAMICAS(TabelaFisica_TABELAS_DINAMICAS tabDinamica)
         {
+            Inserir(@"
+                insert into tabelas_dinamicas
+                    (codigo, posicao, tipo, modelo, regra, nivel, datahora_geracao, exige_sequencia, visualizacao_circular, execucao_imediata, codigo_itinerario)
+                values
+                    (:codigo, :posicao, :tipo, :modelo, :regra, :nivel, :datahora_geracao, :exige_sequencia, :visualizacao_circular, :execucao_imediata, :codigo_itinerario)",
+                tabDinamica);
         }
 
         public void Inserir_TABELAS_DINAMICAS_REGISTRO(TabelaFisica_TABELAS_DINAMICAS_REGISTROS tab_din_registro) 
         {
+            Inserir(@"
+                insert into tabelas_dinamicas_registros
+                    (codigo, codigo_tabelas_dinamicas, latitude, longitude, codigo_grupo, codigo_campo, valor_retorno, texto_exibicao,
+                     selecionado, inicio_descarga, fim_descarga, texto_relatorio, texto_descricao_relatorio, executado)
+                values
+                    (:codigo, :codigo_tabelas_dinamicas, :latitude, :longitude, :codigo_grupo, :codigo_campo, :valor_retorno, :texto_exibicao,
+                     :selecionado, :inicio_descarga, :fim_descarga, :texto_relatorio, :texto_descricao_relatorio, :executado)",
+                tab_din_registro);
         }
 
         /// <summary>
@@ -83,17 +240,23 @@ namespace PluginImportacaoJalberio.Model
         /// </summary>
         public int ProximoCodigo_TABELAS_DINAMICAS_ITINERARIO() 
         {
-            return 0;
+            return ProximoCodigo("SEQ_TABELAS_DINAMICAS_ITINERARIO_CODIGO");
         }
 
         public int ProximoCodigo_TABELAS_DINAMICAS_REGISTRO() 
         {
-            return 0;
+            return ProximoCodigo("SEQ_TABELAS_DINAMICAS_REGISTROS_CODIGO");
         }
 
         public int ProximoCodigo_TABELAS_DINAMICAS() 
         {
-            return 0;
+            return ProximoCodigo("SEQ_TABELAS_DINAMICAS_CODIGO");
+        }
+
+        private int ProximoCodigo(string sequence)
+        {
+            string sql = string.Format(IncrementaSequence_Generator.Sql, sequence);
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
     }
 }
