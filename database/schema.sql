@@ -58,8 +58,8 @@ CREATE SEQUENCE seq_projetos_linhas_codigo;
 CREATE SEQUENCE seq_projetos_enlaces_codigo;
 CREATE SEQUENCE seq_projetos_terminais_codigo;
 
--- 003: the code names no sequences (ProximoCodigo_* in its DAWrapper are stubs);
--- these follow the seq_<table>_codigo pattern.
+-- 003: ProximoCodigo_* in its DAWrapper draw from the itinerario, tabelas_dinamicas and
+-- registros sequences; the other two only feed column defaults.
 CREATE SEQUENCE seq_tabelas_dinamicas_itinerario_codigo;
 CREATE SEQUENCE seq_tabelas_dinamicas_veiculos_codigo;
 CREATE SEQUENCE seq_tabelas_dinamicas_codigo;
@@ -755,5 +755,14 @@ CREATE TABLE macros_tabela_dinamica (
     execucao_imediata      char(1),
     exige_sequencia        char(1),
     regra                  integer,
-    posicao                varchar(100)
+    posicao                varchar(100),
+    descricao_campo_referencia  varchar(100)   -- DescricaoCampoReferencia ('CD CLIENTE')
+);
+
+-- The macro (codigo_macro_arvore) a template belongs to: found by its descricao
+-- (DescricaoMacro, 'RSS_SP') in the tree of the operation (operacoes.descricao).
+CREATE TABLE macros_arvore (
+    codigo           integer PRIMARY KEY,
+    codigo_operacao  integer,
+    descricao        varchar(100)
 );
