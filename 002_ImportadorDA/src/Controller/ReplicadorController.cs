@@ -47,6 +47,9 @@ namespace ImportadorDA.Controller
         private ReplicadorController()
         {
             s_Thread = new Thread(Replicador);
+            // Background, so a send still waiting on the second service does not hold the
+            // program open after Ctrl+C.
+            s_Thread.IsBackground = true;
             s_Thread.Start();
         }
 
