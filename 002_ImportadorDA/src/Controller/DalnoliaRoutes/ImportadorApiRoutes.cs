@@ -43,7 +43,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
             // The name match is exact and case-sensitive. It relies on the structure check having
             // already uppercased descriptions.
-            var tempTabelas = lote.Tabelas.Where(x => x.Descricao == "LINHASTABELAIMP");
+            var tempTabelas = lote.Tabelas.Where(x => x.Descricao == "LINHASTABELAIMP").ToList();
             var indexTerminaisIMP = lote.Tabelas.FindIndex(x => x.Descricao == "LINHASTERMINAISIMP");
 
             List<List<ValorCampo>> tempLinhas = new List<List<ValorCampo>>();

@@ -67,7 +67,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRouteDescricao].Valor = item.Descricao;
                 }
 
-                if (item.Terminais.Any())
+                if (item.Terminais != null && item.Terminais.Any())
                 {
                     bool teste = true;
                     DateTime proxChegada = DateTime.Now;
@@ -121,7 +121,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     }
                 }
 
-                if (indexRoutePrevistaDelta != -1)
+                if (indexRoutePrevistaDelta != -1 && item.Terminais != null)
                     foreach (var entidade in item.Terminais)
                     {
                         int timeInSecond;
@@ -195,7 +195,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
                 List<string> listafcvsroutes2 = routes.Rota.Where(x => x.Terminais == null).Select(x => x.codigoImportador).ToList();
 
-                foreach (Rota item in routes.Rota.ToList())
+                foreach (Rota item in routes.Rota.Where(x => x.Terminais != null).ToList())
                 {
                     List<Terminais> listaTerminais = item.Terminais.ToList();
 
