@@ -94,6 +94,16 @@ namespace Importador.Tests
         /// </summary>
         public static void Definir(string chave, string valor)
         {
+            // Under Mono AppSettings is a new copy on every read: the value goes into the
+            // appSettings section of the configuration the process loaded.
+            object sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            if (sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) is Configuration configuracao)
+            {
+                configuracao.AppSettings.Settings.Remove(chave);
+                if (valor != null)
+                    configuracao.AppSettings.Settings.Add(chave, valor);
+                return;
+            }
             NameValueCollection settings = ConfigurationManager.AppSettings;
             var campo = typeof(NameObjectCollectionBase).GetField("_readOnly", BindingFlags.NonPublic | BindingFlags.Instance)
                      ?? typeof(NameObjectCollectionBase).GetField("readOnly", BindingFlags.NonPublic | BindingFlags.Instance);
