@@ -94,14 +94,16 @@ namespace Importador.Tests
         /// </summary>
         public static void Definir(string chave, string valor)
         {
-            // Under Mono AppSettings is a new copy on every read: the value goes into the
-            // appSettings section of the configuration the process loaded.
+            // Mono builds a new collection from the appSettings section on every read of
+            // AppSettings, so there the cached section itself is changed.
             object sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-            if (sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) is Configuration configuracao)
+            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema, null) as System.Configuration.Configuration;
+            if (configuracao != null)
             {
-                configuracao.AppSettings.Settings.Remove(chave);
+                var secao = (AppSettingsSection)configuracao.GetSection("appSettings");
+                secao.Settings.Remove(chave);
                 if (valor != null)
-                    configuracao.AppSettings.Settings.Add(chave, valor);
+                    secao.Settings.Add(chave, valor);
                 return;
             }
             NameValueCollection settings = ConfigurationManager.AppSettings;
@@ -112,6 +114,16 @@ namespace Importador.Tests
                 settings.Remove(chave);
             else
                 settings[chave] = valor;
+            // Under Mono each read of AppSettings is a new copy of the loaded configuration's
+            // section, so the value is changed in that section too.
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) as Configuration;
+            if (configuracao != null)
+            {
+                configuracao.AppSettings.Settings.Remove(chave);
+                if (valor != null)
+                    configuracao.AppSettings.Settings.Add(chave, valor);
+            }
         }
     }
 }
