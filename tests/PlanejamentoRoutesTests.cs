@@ -16,8 +16,9 @@ namespace Importador.Tests
     /// <summary>
     /// Planning integration (002 Controller/DalnoliaRoutes): a LINHASTABELAIMP batch posted to the
     /// planning API stand-in (stubs/RoutesApi), started here as a child process with a plan file.
-    /// Metadata of company 80 (tables 8101-8104), so other parts' tables of the same names do not
-    /// clash; batches 8001 and up.
+    /// Metadata of company 80 (tables 8101-8109), so other parts' tables of the same names do not
+    /// clash; batches 8001 and up. The 004 plug-in runs on LINHASTABELAIMP (lines 8101, stops 8102,
+    /// drivers 8108, conductors 8109; terminals 8103, lines 8106 and tables 8107 of the system).
     /// </summary>
     public class PlanejamentoRoutesTests : IDisposable, ILogger
     {
@@ -48,7 +49,11 @@ namespace Importador.Tests
         static readonly string[] CamposTerminais = { "CODIGOLINHAS", "CODIGOTERMINAL", "HORAPREVISTACHEGADA", "HORAPREVISTASAIDA", "DESCRICAO" };
 
         static readonly string[] Chaves = { "Empresa", "Empresa_Planejamento", "UtilizaPlanejamentoRoutes", "UtilizaPlanejamentoColeta", "UrlApi", "TokenRoutes",
-                                            "CodigoTabelaVerticalTerminais", "CampoCodigoTerminais", "CodigoCampoDescricaoTerminais", "RaioMinimoFormasIntegracao" };
+                                            "CodigoTabelaVerticalTerminais", "CampoCodigoTerminais", "CodigoCampoDescricaoTerminais", "RaioMinimoFormasIntegracao",
+                                            "CodigoTabelaLinhasLote", "CodigoTabelaTerminaisLote", "CodigoTabelaMotoristasLote", "CodigoTabelaCobradoresLote",
+                                            "CodigoTabelaTerminaisSistema", "TabelasVerticais.Linhas.Tabela", "TabelasVerticais.Linhas.CampoCodigo",
+                                            "TabelasVerticais.Linhas.CampoDescricao", "TabelasVerticais.Tabelas.Tabela", "TabelasVerticais.Tabelas.CampoCodigo",
+                                            "TabelasVerticais.Tabelas.CampoCodigoLinha", "TabelasVerticais.ListaNegra.Tabela", "CodigoVinculacaoLinhasOperacoes" };
 
         readonly Dictionary<string, string> m_Anteriores = new Dictionary<string, string>();
         readonly List<string> m_Log = new List<string>();
@@ -71,7 +76,31 @@ insert into tab_vert_campos (codigo,codigo_tabela,descricao,codigo_campo_tipo,ob
  (81041,8104,'CODIGOLINHA',8,'T','F','T','F','F'),(81042,8104,'CODIGOVEICULO',8,'T','F','T','F','F') on conflict do nothing;
 insert into tab_vert_associacao values (8101,8101,8102,81011,81021,'F') on conflict do nothing;
 insert into tab_vert_repositorio (codigo,codigo_grupo,codigo_campo,codigo_tabela,valor_string,apagado) values
- (8000001,8000001,81031,8103,'501','F'),(8000002,8000001,81032,8103,'Terminal Centro','F') on conflict do nothing;");
+ (8000001,8000001,81031,8103,'501','F'),(8000002,8000001,81032,8103,'Terminal Centro','F'),
+ (8000101,8000101,81061,8106,'100','F'),(8000102,8000101,81062,8106,'LINHA 100','F'),
+ (8000111,8000111,81061,8106,'200','F'),(8000112,8000111,81062,8106,'LINHA 200','F') on conflict do nothing;
+insert into tabelas_verticais values (8106,'CAD_LINHAS',1,'F',80,'F'),(8107,'CAD_TABELAS',1,'F',80,'F'),(8108,'MOTORISTASIMP',1,'F',80,'F'),(8109,'COBRADORESIMP',1,'F',80,'F') on conflict do nothing;
+insert into tab_vert_campos (codigo,codigo_tabela,descricao,codigo_campo_tipo,obrigatorio,exclusivo,visivel,label,apagado) values
+ (81019,8101,'TIPOVEICULO',8,'F','F','T','F','F'),(81010,8101,'VIAGENS',6,'F','F','T','F','F'),(81009,8101,'CODIGOVEICULO',8,'F','F','T','F','F'),
+ (81061,8106,'CODIGO',8,'T','F','T','F','F'),(81062,8106,'DESCRICAO',8,'F','F','T','F','F'),
+ (81071,8107,'CODIGO',8,'T','F','T','F','F'),(81072,8107,'CODIGOLINHA',8,'T','F','T','F','F'),
+ (81081,8108,'CODIGOLINHA',8,'T','F','T','F','F'),(81082,8108,'CODIGOMOTORISTA',8,'T','F','T','F','F'),(81083,8108,'APELIDOMOTORISTA',8,'F','F','T','F','F'),
+ (81084,8108,'ENTRADAPREVISTA',5,'T','F','T','F','F'),(81085,8108,'SAIDAPREVISTA',5,'T','F','T','F','F'),
+ (81091,8109,'CODIGOLINHA',8,'T','F','T','F','F'),(81092,8109,'CODIGOCOBRADOR',8,'T','F','T','F','F'),(81093,8109,'APELIDOCOBRADOR',8,'F','F','T','F','F'),
+ (81094,8109,'ENTRADAPREVISTA',5,'T','F','T','F','F'),(81095,8109,'SAIDAPREVISTA',5,'T','F','T','F','F') on conflict do nothing;
+insert into tab_vert_scripts values (8101,8101,1,'Planejamento',convert_to('PluginImportacaoPeldavik.dll, PluginImportacaoPeldavik','UTF8'),'F') on conflict do nothing;
+insert into empresas (codigo, gmt_default) values (80,-3) on conflict do nothing;
+insert into operacoes values (8101,'OPERACAO 8101',80,'F') on conflict do nothing;
+insert into gruposcontrole values (8101,'F') on conflict do nothing;
+insert into operacoes_tecnologia values (8101,8101) on conflict do nothing;
+insert into veiculos (codigo,codigoempresa,identificador,descricao,placa,utiliza_operacao_temporeal,apagado) values (8101,80,'V8101','VEICULO 8101','AAA8101','F','F') on conflict do nothing;
+insert into gruposcontrole_veiculos values (8101,8101,8101,8101) on conflict do nothing;
+insert into formas (codigo,codigoempresa,descricao,centro_latitude,centro_longitude,apagado,tipo,raio) values (8000001,80,'Terminal Centro',-23550500,-46633300,'F',3,100) on conflict do nothing;
+insert into tab_vert_rep_formas values (8000001,8000001,8000001,'F') on conflict do nothing;
+insert into vinculacoes_tabelas values (8101) on conflict do nothing;
+insert into vinculacoes_agrupamentos values (8101,8101,'F') on conflict do nothing;
+insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_registro_pai,codigo_grupo_filho,apagado) values
+ (8101,8101,8101,8000101,'F'),(8102,8101,8101,8000111,'F') on conflict do nothing;");
 
             foreach (var chave in Chaves)
                 m_Anteriores[chave] = System.Configuration.ConfigurationManager.AppSettings[chave];
@@ -113,6 +142,11 @@ insert into tab_vert_repositorio (codigo,codigo_grupo,codigo_campo,codigo_tabela
             BancoTeste.Definir("CampoCodigoTerminais", "81031");
             BancoTeste.Definir("CodigoCampoDescricaoTerminais", "81032");
             BancoTeste.Definir("RaioMinimoFormasIntegracao", "30");
+            foreach (var par in new[] { "CodigoTabelaLinhasLote=8101", "CodigoTabelaTerminaisLote=8102", "CodigoTabelaMotoristasLote=8108", "CodigoTabelaCobradoresLote=8109",
+                                        "CodigoTabelaTerminaisSistema=8103", "TabelasVerticais.Linhas.Tabela=8106", "TabelasVerticais.Linhas.CampoCodigo=81061",
+                                        "TabelasVerticais.Linhas.CampoDescricao=81062", "TabelasVerticais.Tabelas.Tabela=8107", "TabelasVerticais.Tabelas.CampoCodigo=81071",
+                                        "TabelasVerticais.Tabelas.CampoCodigoLinha=81072", "TabelasVerticais.ListaNegra.Tabela=-1", "CodigoVinculacaoLinhasOperacoes=8101" })
+                BancoTeste.Definir(par.Split('=')[0], par.Split('=')[1]);
             Logger.Registrar(this);
         }
 
@@ -150,7 +184,7 @@ insert into tab_vert_repositorio (codigo,codigo_grupo,codigo_campo,codigo_tabela
         static string Registros(int controle, int tabela)
         {
             return (string)BancoTeste.Valor($@"select string_agg(x, ';' order by g) from (
-                select codigo_grupo g, string_agg(coalesce(valor_string, to_char(valor_datetime, 'DD/MM/YYYY HH24:MI'), valor_inteiro::text), '|' order by codigo) x
+                select codigo_grupo g, string_agg(coalesce(valor_string, to_char(valor_datetime, 'DD/MM/YYYY HH24:MI'), valor_inteiro::text, valor_float::text), '|' order by codigo) x
                 from tab_vert_repositorio where codigo_controle = {controle} and codigo_tabela = {tabela} group by codigo_grupo) s");
         }
 
@@ -184,14 +218,15 @@ insert into tab_vert_repositorio (codigo,codigo_grupo,codigo_campo,codigo_tabela
         public void LoteDeLinhasTomaParadasDoPlanejamento()
         {
             var r = Enviar(8001,
-                Tabela("LINHASTABELAIMP", CamposLinhas, new[] { "T1", "100", "01", "1", "10/03/2026 00:00:00", "enviada 1", "0" },
-                                                        new[] { "T2", "200", "02", "1", "10/03/2026 00:00:00", "enviada 2", "0" }),
+                Tabela("LINHASTABELAIMP", CamposLinhas.Concat(new[] { "TIPOVEICULO", "VIAGENS", "CODIGOVEICULO" }).ToArray(),
+                                          new[] { "T1", "100", "01", "1", "10/03/2026 00:00:00", "enviada 1", "0", "ONIBUS", "1", "V8101" },
+                                          new[] { "T2", "200", "02", "1", "10/03/2026 00:00:00", "enviada 2", "0", "ONIBUS", "1", "V8101" }),
                 Tabela("LINHASTERMINAISIMP", CamposTerminais, new[] { "T1", "999", "10/03/2026 05:00:00", "10/03/2026 05:05:00", "velho 1" },
                                                               new[] { "T2", "998", "10/03/2026 07:00:00", "10/03/2026 07:05:00", "velho 2" }));
 
             Assert.True(r.Sucesso, r.MensagemErro);
             lock (m_SaidaApi) Assert.Contains("POST /api/rotas: 2 rotas enviadas, 2 encontradas no plano", m_SaidaApi);
-            Assert.Equal("T1|100|01|1|10/03/2026 00:00|Linha 100 Centro-Bairro|0|7001;T2|200|02|1|10/03/2026 00:00|Linha 200 Bairro-Estacao|0|7002",
+            Assert.Equal("T1|100|01|1|10/03/2026 00:00|Linha 100 Centro-Bairro|0|ONIBUS|1|V8101|7001;T2|200|02|1|10/03/2026 00:00|Linha 200 Bairro-Estacao|0|ONIBUS|1|V8101|7002",
                          Registros(r.IdentificadorLote, 8101));
             // Stops moved onto DATAEXECUCAO; the one after midnight goes to the next day.
             Assert.Equal("T1|501|10/03/2026 23:30|10/03/2026 23:40|Terminal Centro;T1|502|11/03/2026 00:20|11/03/2026 00:25|Terminal Bairro;" +
@@ -201,6 +236,20 @@ insert into tab_vert_repositorio (codigo,codigo_grupo,codigo_campo,codigo_tabela
             Assert.Equal("501|Terminal Centro|", Terminal("501"));
             Assert.Equal("502|Terminal Bairro|50:" + Grupo("502"), Terminal("502"));
             Assert.Equal("503|Estacao Norte|30:" + Grupo("503"), Terminal("503"));
+            // 004: each trip's link between the terminals' groups, with the plan's itinerary in order.
+            Assert.Equal($"{Grupo("501")}>{Grupo("502")}:-23550500 -46633300,-23560100 -46640200", Enlace("T1"));
+            Assert.Equal($"{Grupo("502")}>{Grupo("503")}:-23601200 -46680100,-23620300 -46699900", Enlace("T2"));
+        }
+
+        /// <summary>
+        /// The link of the trip's planning line: "start group>end group:lat long,…" in sequence.
+        /// </summary>
+        static string Enlace(string viagem)
+        {
+            return (string)BancoTeste.Valor($@"select string_agg(e.codigogrupoentidadeini || '>' || e.codigogrupoentidadefim || ':' ||
+                (select string_agg(i.latitude || ' ' || i.longitude, ',' order by i.sequencia) from linhas_enlaces_itinerarios i where i.codigoenlace = e.codigo), ';')
+                from linhas_enlaces e join linhas_tabelas lt on lt.codigo_linha = e.codigolinha
+                where lt.codigo_empresa = 80 and lt.identificador_integra_cliente = '{viagem}'");
         }
 
         [Fact]
