@@ -218,13 +218,11 @@ namespace PluginImportacaoPeldavik.Controller
                         // for the swap is written.
                         return; //não continua o processo de troca
                     }
-                    else
-                    {
-                        // A linha de importação deve permitir trocar do mesmo veículo
-                        if (!Configuracao.TrocaVeiculoController.PermitirTrocaMesmoVeiculo)
-                            Logger.Assert(veiculoAtual.identificador_veiculo != registro.ValoresNome["CODIGOVEICULO"], "A FCV já pertence ao veículo informado.");
-                    }
                 }
+
+                // A linha de importação deve permitir trocar do mesmo veículo
+                if (veiculoAtual != null && !Configuracao.TrocaVeiculoController.PermitirTrocaMesmoVeiculo)
+                    Logger.Assert(veiculoAtual.identificador_veiculo != registro.ValoresNome["CODIGOVEICULO"], "A FCV já pertence ao veículo informado.");
 
                 // Percorre cada FCV para suprimir horários e cortar passagens
                 foreach (TabelaFisicaLinhasTabelas fcvAtual in fcvsAtuais)
