@@ -131,6 +131,7 @@ namespace PluginImportacaoPeldavik.Controller
                     {
                         m_DAO.ApagarCobrador(registroCobrador);
                     }
+                    listaRemovidosCobradores.Clear();
                     m_DAO.AplicarTransacao();
 
                     m_DAO.IniciarTransacao();
@@ -138,6 +139,7 @@ namespace PluginImportacaoPeldavik.Controller
                     {
                         m_DAO.InserirCobrador(newRegistroCobrador);
                     }
+                    listaNovosCobradores.Clear();
                     m_DAO.AplicarTransacao();
                 }
 
