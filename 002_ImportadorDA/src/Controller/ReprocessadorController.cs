@@ -92,6 +92,11 @@ namespace ImportadorDA.Controller
             //Conecta a base física
             DAO.ConectarBaseFisica(Configuracao.ConexaoFisica);
             PluginHost.Host = this;
+            // As in ReceberLote, the batch's tables map to this batch, so plug-ins that look the
+            // batch of a table up in TABELAS_LOTE read this batch and not the last one imported.
+            object tabelasLote;
+            if (PluginSharedMemory.Session.TryGetValue("TABELAS_LOTE", out tabelasLote) && tabelasLote is Dictionary<int, LoteEntity>)
+                tabelas.ForEach(x => ((Dictionary<int, LoteEntity>)tabelasLote)[x.Codigo] = lote);
             List<string> erros = new List<string>();
             foreach (var tabela in tabelas)
             {
