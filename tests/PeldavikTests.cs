@@ -101,7 +101,7 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             s_Metadados = true;
         }
 
-        private static TabelaExportacao Tabela(string descricao, string campos, params string[] registros)
+        internal static TabelaExportacao Tabela(string descricao, string campos, params string[] registros)
         {
             return new TabelaExportacao()
             {
@@ -114,7 +114,7 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             };
         }
 
-        private static LoteResult Enviar(int codigoLote, params TabelaExportacao[] tabelas)
+        internal static LoteResult Enviar(int codigoLote, params TabelaExportacao[] tabelas)
         {
             return new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigoLote, Tabelas = tabelas.ToList() });
         }
