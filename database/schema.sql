@@ -20,16 +20,12 @@ DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET DateStyle = %L', current_datab
 -- (created first: some tables use them as column defaults)
 -- =====================================================================
 
--- Pairs where Firebird has ONE generator but the code names TWO PostgreSQL sequences
--- for the same key. To keep keys unique as on Firebird, one of each pair gives odd
--- values and the other even values.
-CREATE SEQUENCE seq_linhas                            START 1 INCREMENT 2;  -- 002 ImportadorLinhaMap
-CREATE SEQUENCE seq_linhas_codigo                     START 2 INCREMENT 2;  -- 004 ProximoCodigoLinha
-CREATE SEQUENCE seq_linhas_enlaces                    START 1 INCREMENT 2;  -- 002 ImportadorLinhaEnlaceMap
-CREATE SEQUENCE seq_linhas_enlaces_codigo             START 2 INCREMENT 2;  -- 004 TabelaFisicaEnlacesMap
-CREATE SEQUENCE seq_linhas_enlaces_itinerarios        START 1 INCREMENT 2;  -- 002 ImportadorLinhaEnlaceItinerarioMap
-CREATE SEQUENCE seq_linhas_enlaces_itinerario_codigo  START 2 INCREMENT 2;  -- 004 TabelaFisicaEnlacesItinerariosMap
-
+CREATE SEQUENCE seq_linhas;                             -- 002 ImportadorLinhaMap (002 never saves lines)
+CREATE SEQUENCE seq_linhas_codigo;                      -- 004 ProximoCodigoLinha
+CREATE SEQUENCE seq_linhas_enlaces;                     -- 002 ImportadorLinhaEnlaceMap
+CREATE SEQUENCE seq_linhas_enlaces_codigo;              -- 004 TabelaFisicaEnlacesMap
+CREATE SEQUENCE seq_linhas_enlaces_itinerarios;         -- 002 ImportadorLinhaEnlaceItinerarioMap
+CREATE SEQUENCE seq_linhas_enlaces_itinerario_codigo;   -- 004 TabelaFisicaEnlacesItinerariosMap
 CREATE SEQUENCE seq_tab_vert_repositorio_codigo;        -- 002 and 004 repository and group codes (one generator on Firebird)
 CREATE SEQUENCE seq_integracao_controle_codigo;
 CREATE SEQUENCE seq_integracao_tabelas_codigo;

@@ -3,10 +3,13 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Importador.Common;
 using ImportadorDA.Config;
+using ImportadorDA.Contract;
+using ImportadorDA.Service;
 using Npgsql;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -114,6 +117,38 @@ namespace Importador.Tests
                 settings.Remove(chave);
             else
                 settings[chave] = valor;
+        }
+
+        /// <summary>
+        /// A table of a batch, each record's values in the order of campos.
+        /// </summary>
+        public static TabelaExportacao Tabela(string descricao, string[] campos, params string[][] registros)
+        {
+            return new TabelaExportacao()
+            {
+                Descricao = descricao,
+                Campos = campos.ToList(),
+                Registros = registros.Select(r => new RegistroTabela()
+                {
+                    Valores = r.Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList()
+                }).ToList()
+            };
+        }
+
+        /// <summary>
+        /// The same, with the fields and each record's values separated by '|'.
+        /// </summary>
+        public static TabelaExportacao Tabela(string descricao, string campos, params string[] registros)
+        {
+            return Tabela(descricao, campos.Split('|'), registros.Select(r => r.Split('|')).ToArray());
+        }
+
+        /// <summary>
+        /// EnviarLote through the service class, as the program's Basic endpoint runs it.
+        /// </summary>
+        public static LoteResult Enviar(int codigoLote, params TabelaExportacao[] tabelas)
+        {
+            return new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigoLote, Tabelas = tabelas.ToList() });
         }
     }
 }

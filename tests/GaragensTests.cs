@@ -5,6 +5,7 @@ using System.Linq;
 using ImportadorDA.Contract;
 using ImportadorDA.Service;
 using Xunit;
+using static Importador.Tests.BancoTeste;
 
 namespace Importador.Tests
 {
@@ -79,31 +80,14 @@ insert into tab_vert_campos (codigo,codigo_tabela,descricao,codigo_campo_tipo,ob
             try
             {
                 foreach (var v in valores) BancoTeste.Definir(v.Key, v.Value);
-                return new ImportadorHorizontal().EnviarLote(new LoteExportacao()
-                {
-                    CodigoLote = codigoLote,
-                    Tabelas = new List<TabelaExportacao>() {
-                        Tabela("LINHASGAR", "CODIGO,GARAGEMSAIDA,GARAGEMRECOLHIDA,ACRESCIMOANTES,ACRESCIMODEPOIS", linhas),
-                        Tabela("LINHASTERMINAISGAR", "CODIGOLINHAS,CODIGOTERMINAL,HORAPREVISTACHEGADA,HORAPREVISTASAIDA,SENTIDO", terminais) }
-                });
+                return BancoTeste.Enviar(codigoLote,
+                    Tabela("LINHASGAR", "CODIGO|GARAGEMSAIDA|GARAGEMRECOLHIDA|ACRESCIMOANTES|ACRESCIMODEPOIS", linhas),
+                    Tabela("LINHASTERMINAISGAR", "CODIGOLINHAS|CODIGOTERMINAL|HORAPREVISTACHEGADA|HORAPREVISTASAIDA|SENTIDO", terminais));
             }
             finally
             {
                 foreach (var a in anteriores) BancoTeste.Definir(a.Key, a.Value);
             }
-        }
-
-        private static TabelaExportacao Tabela(string descricao, string campos, string[] registros)
-        {
-            return new TabelaExportacao()
-            {
-                Descricao = descricao,
-                Campos = campos.Split(',').ToList(),
-                Registros = registros.Select(r => new RegistroTabela()
-                {
-                    Valores = r.Split('|').Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList()
-                }).ToList()
-            };
         }
 
         /// <summary>

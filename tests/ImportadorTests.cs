@@ -4,6 +4,7 @@ using System.Linq;
 using ImportadorDA.Contract;
 using ImportadorDA.Service;
 using Xunit;
+using static Importador.Tests.BancoTeste;
 
 namespace Importador.Tests
 {
@@ -31,24 +32,6 @@ namespace Importador.Tests
                 insert into tab_vert_indices_campos values (2001,2001,2011,null,'F');
                 create table i2fisica__1 (codigo serial primary key, codigo_controle integer, nome__c varchar(100), data__c date);");
             s_Metadados = true;
-        }
-
-        private static TabelaExportacao Tabela(string descricao, string[] campos, params string[][] registros)
-        {
-            return new TabelaExportacao()
-            {
-                Descricao = descricao,
-                Campos = campos.ToList(),
-                Registros = registros.Select(r => new RegistroTabela()
-                {
-                    Valores = r.Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList()
-                }).ToList()
-            };
-        }
-
-        private static LoteResult Enviar(int codigo, params TabelaExportacao[] tabelas)
-        {
-            return new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigo, Tabelas = tabelas.ToList() });
         }
 
         [Fact]

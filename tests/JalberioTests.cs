@@ -31,16 +31,7 @@ namespace Importador.Tests
 
         private static LoteResult Enviar(int codigoLote, params string[][] ordens)
         {
-            var tabela = new TabelaExportacao()
-            {
-                Descricao = "AGENDAMENTO_COLETA",
-                Campos = new List<string>() { "NUMERO_OS", "DESCRICAO", "QUANTIDADE", "UNIDADE", "IDENTIFICADOR_VEICULO" },
-                Registros = ordens.Select(o => new RegistroTabela()
-                {
-                    Valores = o.Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList()
-                }).ToList()
-            };
-            var r = new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigoLote, Tabelas = new List<TabelaExportacao>() { tabela } });
+            var r = BancoTeste.Enviar(codigoLote, BancoTeste.Tabela("AGENDAMENTO_COLETA", new[] { "NUMERO_OS", "DESCRICAO", "QUANTIDADE", "UNIDADE", "IDENTIFICADOR_VEICULO" }, ordens));
             Assert.True(r.Sucesso, r.MensagemErro);
             return r;
         }

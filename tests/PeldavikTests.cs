@@ -4,6 +4,7 @@ using System.Linq;
 using ImportadorDA.Contract;
 using ImportadorDA.Service;
 using Xunit;
+using static Importador.Tests.BancoTeste;
 
 namespace Importador.Tests
 {
@@ -99,24 +100,6 @@ insert into vinculacoes_tabelas values (4001);
 insert into vinculacoes_agrupamentos values (4001,4001,'F');
 insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_registro_pai,codigo_grupo_filho,apagado) values (4001,4001,4001,4000201,'F');");
             s_Metadados = true;
-        }
-
-        internal static TabelaExportacao Tabela(string descricao, string campos, params string[] registros)
-        {
-            return new TabelaExportacao()
-            {
-                Descricao = descricao,
-                Campos = campos.Split('|').ToList(),
-                Registros = registros.Select(r => new RegistroTabela()
-                {
-                    Valores = r.Split('|').Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList()
-                }).ToList()
-            };
-        }
-
-        internal static LoteResult Enviar(int codigoLote, params TabelaExportacao[] tabelas)
-        {
-            return new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigoLote, Tabelas = tabelas.ToList() });
         }
 
         private static string Fcv(string cliente, string coluna)

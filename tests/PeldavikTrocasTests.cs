@@ -5,6 +5,7 @@ using ImportadorDA.Contract;
 using ImportadorDA.Service;
 using TabelasVerticais.API;
 using Xunit;
+using static Importador.Tests.BancoTeste;
 using static Importador.Tests.PeldavikTests;
 
 namespace Importador.Tests

@@ -10,6 +10,7 @@ using ImportadorDA.Contract;
 using ImportadorDA.Service;
 using TabelasVerticais.API;
 using Xunit;
+using static Importador.Tests.BancoTeste;
 
 namespace Importador.Tests
 {
@@ -162,21 +163,6 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
 
         void ILogger.Log(LogLevel level, string message) { lock (m_Log) m_Log.Add(message); }
         void ILogger.Assert(string message) { }
-
-        static TabelaExportacao Tabela(string descricao, string[] campos, params string[][] registros)
-        {
-            return new TabelaExportacao()
-            {
-                Descricao = descricao,
-                Campos = campos.ToList(),
-                Registros = registros.Select(r => new RegistroTabela() { Valores = r.Select((v, i) => new ValorCampo() { Sequencia = i + 1, Valor = v }).ToList() }).ToList()
-            };
-        }
-
-        static LoteResult Enviar(int codigo, params TabelaExportacao[] tabelas)
-        {
-            return new ImportadorHorizontal().EnviarLote(new LoteExportacao() { CodigoLote = codigo, Tabelas = tabelas.ToList() });
-        }
 
         /// <summary>
         /// The stored records of one table in one batch, "v1|v2|…" per record, joined by ";".

@@ -61,7 +61,10 @@ namespace Importador.Common
                 return session.Query<T>().Where(filtro).ToList();
         }
 
-        private static ISQLQuery Consulta(ISession session, string sql, object parametros)
+        /// <summary>
+        /// The query on the given session, with its :params bound from parametros.
+        /// </summary>
+        protected static ISQLQuery Consulta(ISession session, string sql, object parametros)
         {
             var query = session.CreateSQLQuery(sql);
             var nomes = new List<string>();

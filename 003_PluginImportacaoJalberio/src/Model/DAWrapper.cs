@@ -9,6 +9,7 @@ using System.Data;
 using System.Linq;
 using TabelasVerticais.API;
 using TabelasVerticais.Entity;
+using DAWrapperPluginImpPeldavik = PluginImportacaoPeldavik.Model.DAWrapperPluginImpPeldavik;
 using NHibernateConfig = PluginImportacaoPeldavik.NHibernateConfig;
 
 
@@ -50,51 +51,9 @@ namespace PluginImportacaoJalberio.Model
         /// </summary>
         public List<RegistroHorizontalEntity> CarregarRegistros(TabelaEntity tabela, int codigoLote)
         {
-            // Tabelas físicas são carregadas pelo host.
-            if (tabela.Fisica)
-                return PluginHost.Host.CarregarTabelaFisica(tabela, new LoteEntity() { Codigo = codigoLote });
-
-            string sql = @"
-                select
-                    tvr.codigo, tvr.codigo_controle, tvr.codigo_grupo, tvr.codigo_pk_pai, tvr.codigo_campo, tvr.codigo_tabela,
-                    tvr.valor_string, tvr.valor_inteiro, tvr.valor_float, tvr.valor_datetime, tvr.apagado
-                from
-                    tab_vert_repositorio tvr
-                where
-                    tvr.codigo_tabela = :codigo_tabela
-                    and tvr.codigo_controle = :codigo_controle
-                    and tvr.apagado = 'F'
-                order by
-                    tvr.codigo_grupo, tvr.codigo";
-
-            var registros = SelectSqlNoMap<TabelaVerticalRegistrosLote>(sql,
-                new { codigo_tabela = tabela.Codigo, codigo_controle = codigoLote }).ToList();
-
-            // Um registro horizontal por grupo, na ordem em que o grupo aparece; todo campo da
-            // tabela tem uma entrada em ValoresNome (null quando não veio valor).
-            var linhas = new List<RegistroHorizontalEntity>();
-            var porGrupo = new Dictionary<int, RegistroHorizontalEntity>();
-            foreach (var registro in registros)
-            {
-                RegistroHorizontalEntity linha;
-                if (!porGrupo.TryGetValue(registro.CODIGO_GRUPO.Value, out linha))
-                {
-                    linha = new RegistroHorizontalEntity() { Tabela = tabela, CodigoGrupo = registro.CODIGO_GRUPO.Value, CodigoControle = registro.CODIGO_CONTROLE };
-                    tabela.Campos.ForEach(c => linha.ValoresNome[c.Descricao] = null);
-                    porGrupo[linha.CodigoGrupo] = linha;
-                    linhas.Add(linha);
-                }
-
-                CampoEntity campo = tabela.Campos.FirstOrDefault(c => c.Codigo == registro.CODIGO_CAMPO);
-                if (campo == null)
-                    continue;
-
-                RegistroCampoEntity registroCampo = new RegistroCampoEntity() { Codigo = registro.CODIGO, Campo = campo, Registro = linha, Entidade = registro };
-                linha.ValoresNome[campo.Descricao] = registroCampo.Valor;
-                linha.Registros.Add(registroCampo);
-            }
-
-            return linhas;
+            // Lidos como o 004 lê os registros de um lote: as linhas verticais agrupadas por
+            // codigo_grupo, as tabelas físicas pelo host.
+            return DAWrapperPluginImpPeldavik.Instancia.CarregarRegistros(tabela, new LoteEntity() { Codigo = codigoLote });
         }
 
         public int? CarregarCodigoOperacao(string descricaoOperacao)
@@ -175,18 +134,11 @@ namespace PluginImportacaoJalberio.Model
         }
 
         /// <summary>
-        /// Cada :param recebe a propriedade de mesmo nome (sem diferenciar maiúsculas) da linha.
+        /// Cada :param recebe a propriedade da linha de mesmo nome.
         /// </summary>
         private void Inserir(string sql, object linha)
         {
-            IQuery query = m_Sessao.CreateSQLQuery(sql);
-            foreach (string nome in query.NamedParameters)
-            {
-                var propriedade = linha.GetType().GetProperties().First(p => string.Equals(p.Name, nome, StringComparison.OrdinalIgnoreCase));
-                Type tipo = Nullable.GetUnderlyingType(propriedade.PropertyType) ?? propriedade.PropertyType;
-                query.SetParameter(nome, propriedade.GetValue(linha, null), NHibernateUtil.GuessType(tipo));
-            }
-            query.ExecuteUpdate();
+            Consulta(m_Sessao, sql, linha).ExecuteUpdate();
         }
 
         public void Inserir_TABELAS_DINAMICAS_ITINERARIO(TabelaFisica_TABELAS_DINAMICAS_ITINERARIO tab_din_itinerario) 
