@@ -509,10 +509,7 @@ namespace PluginImportacaoPeldavik.Model {
             /// </summary>
             public static string SqlGmt {
                 get {
-                    string sql = string.Empty;
-
-                    if (CommonConfig.bd.isFirebird) {
-                    sql = @"
+                    string sql = @"
 
 with primeiro as (
 select FIRST 1 lte.hora_prevista_chegada as inicio
@@ -543,39 +540,12 @@ select primeiro.inicio, ultimo.termino, ultimo.hora_prevista_chegada_gmt
  from primeiro, ultimo
 
                     ";
-                    } else {
-                    sql = @"
 
-with primeiro as (
-select lte.hora_prevista_chegada as inicio
-from
-    linhas_tabelas lta
-    inner join linhas_terminais lte on lte.codigo_linhas_tabelas = lta.codigo
-where
-    lta.codigo_empresa = :codigo_empresa
-    and lta.identificador_linha = :identificador_linha
-    and lta.identificador_tabela = :identificador_tabela
-    and lta.identificador_jornada = :identificador_jornada
-    and lta.data_execucao = :data_execucao
-ORDER BY LTe.hora_prevista_chegada_gmt limit 1 ),
- ultimo as (
-select lte.hora_prevista_chegada as termino, lte.hora_prevista_chegada_gmt
-from
-    linhas_tabelas lta
-    inner join linhas_terminais lte on lte.codigo_linhas_tabelas = lta.codigo
-where
-    lta.codigo_empresa = :codigo_empresa
-    and lta.identificador_linha = :identificador_linha
-    and lta.identificador_tabela = :identificador_tabela
-    and lta.identificador_jornada = :identificador_jornada
-    and lta.data_execucao = :data_execucao
-ORDER BY LTe.hora_prevista_chegada_gmt desc limit 1 )
-
-select primeiro.inicio, ultimo.termino, ultimo.hora_prevista_chegada_gmt
- from primeiro, ultimo
-
-                    ";
-                    }
+                    // PostgreSQL has no FIRST 1: each CTE takes limit 1 after its ORDER BY.
+                    if (!CommonConfig.bd.isFirebird)
+                        sql = sql.Replace("select FIRST 1 ", "select ")
+                                 .Replace("hora_prevista_chegada_gmt )", "hora_prevista_chegada_gmt limit 1 )")
+                                 .Replace("hora_prevista_chegada_gmt desc )", "hora_prevista_chegada_gmt desc limit 1 )");
 
                     return sql;
                 }
