@@ -167,5 +167,20 @@ namespace Importador.Tests
             Assert.Equal("0", SegundaInstancia.Valor(m_Segunda.Conexao, "select count(*) from integracao_controle where lote = 7002"));
             Assert.Equal("1", SegundaInstancia.Valor(BancoTeste.Conexao, "select count(*) from integracao_controle where lote = 7002"));
         }
+
+        [Fact]
+        public void MensagemInvalidaVoltaComoFalhaSemDetalhesInternos()
+        {
+            // The program's own host (the second instance): a batch code that is not a number.
+            var cliente = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
+            var web = new WebClient();
+            web.Headers["Content-Type"] = "text/xml; charset=utf-8";
+            web.Headers["SOAPAction"] = "\"http://grupoinlog.com/IServicoImportadorHorizontal/EnviarLote\"";
+            var erro = Assert.Throws<WebException>(() => web.UploadString(cliente.Endpoints[0].Address, "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" +
+                "<EnviarLote xmlns=\"http://grupoinlog.com\"><lote xmlns:a=\"http://schemas.datacontract.org/2004/07/ImportadorDA.Contract\"><a:CodigoLote>abc</a:CodigoLote></lote></EnviarLote></s:Body></s:Envelope>"));
+            string resposta = new StreamReader(erro.Response.GetResponseStream()).ReadToEnd();
+            Assert.Contains("Fault>", resposta);
+            Assert.DoesNotContain("StackTrace", resposta);
+        }
     }
 }

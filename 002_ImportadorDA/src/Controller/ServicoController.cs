@@ -56,8 +56,8 @@ namespace ImportadorDA.Controller
 
         private void IniciarRPC()
         {
-            // Retries every 500 ms with no limit. The catch nulls the field, which keeps the loop
-            // going.
+            // Retries every 500 ms with no limit. The catch aborts the failed host and nulls the
+            // field, which keeps the loop going.
             do
             {
                 try
@@ -77,6 +77,7 @@ namespace ImportadorDA.Controller
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    m_HostRPC?.Abort();
                     m_HostRPC = null;
                     Thread.Sleep(500);
                 }
@@ -101,6 +102,7 @@ namespace ImportadorDA.Controller
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    m_HostFlat?.Abort();
                     m_HostFlat = null;
                     Thread.Sleep(500);
                 }
@@ -124,6 +126,7 @@ namespace ImportadorDA.Controller
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    m_HostBasic?.Abort();
                     m_HostBasic = null;
                     Thread.Sleep(500);
                 }
@@ -146,8 +149,8 @@ namespace ImportadorDA.Controller
                 debug = new ServiceDebugBehavior();
                 host.Description.Behaviors.Add(debug);
             }
-            // Exception details from the service are returned to clients inside faults.
-            debug.IncludeExceptionDetailInFaults = true;            
+            // Exception details stay in the log; clients get faults without them.
+            debug.IncludeExceptionDetailInFaults = false;            
         }
 
         private void AdicionarMetadata(ServiceHost host)
@@ -166,6 +169,7 @@ namespace ImportadorDA.Controller
             // 100 * 1024 * 1024 = 104,857,600 bytes per message. Each call builds a new binding,
             // one per endpoint.
             basic.MaxReceivedMessageSize = 100 * 1024 * 1024;            
+            basic.ReaderQuotas.MaxArrayLength = Configuracao.MaxArrayLength;
             return basic;
         }
                 
@@ -213,7 +217,7 @@ namespace ImportadorDA.Controller
                 {
                     m_HostBasic.Close();
                 }
-                catch { }
+                catch { m_HostBasic.Abort(); }
                 m_HostBasic = null;
             }
 
@@ -223,7 +227,7 @@ namespace ImportadorDA.Controller
                 {
                     m_HostFlat.Close();
                 }
-                catch { }
+                catch { m_HostFlat.Abort(); }
                 m_HostFlat = null;
             }
 
@@ -233,7 +237,7 @@ namespace ImportadorDA.Controller
                 {
                     m_HostRPC.Close();
                 }
-                catch { }
+                catch { m_HostRPC.Abort(); }
                 m_HostRPC = null;
             }
             // Closing also stops the replicator. If it never existed, reading Instancia here
