@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ImportadorDA.Contract;
 using ImportadorDA.Service;
+using TabelasVerticais.API;
+using TabelasVerticais.Entity;
 using Xunit;
 using static Importador.Tests.BancoTeste;
 
@@ -74,7 +76,12 @@ namespace Importador.Tests
         [Fact]
         public void LotesInvalidosFalhamComSuaMensagemSemGravar()
         {
-            Assert.True(Enviar(2200, Tabela("I2MESTRE", new[] { "CODIGO", "NOME" }, new[] { "R1", "x" })).Sucesso);
+            var r = Enviar(2200, Tabela("I2MESTRE", new[] { "CODIGO", "NOME" }, new[] { "R1", "x" }));
+            Assert.True(r.Sucesso);
+            // A failure before the batch row is written leaves the previous batch as it was.
+            var semRegistros = new TabelaExportacao() { Descricao = "I2DETALHE", Campos = new List<string>() { "CODIGOMESTRE" } };
+            Assert.False(Enviar(2208, Tabela("I2MESTRE", new[] { "CODIGO", "NOME" }, new[] { "R3", "x" }), semRegistros).Sucesso);
+            Assert.Equal(r.IdentificadorLote, ((Dictionary<int, LoteEntity>)PluginSharedMemory.Session["TABELAS_LOTE"])[2001].Codigo);
             var casos = new Dictionary<string, LoteResult>()
             {
                 { "Lote já importado (2200).", Enviar(2200, Tabela("I2MESTRE", new[] { "CODIGO", "NOME" }, new[] { "R2", "x" })) },
@@ -91,7 +98,7 @@ namespace Importador.Tests
                 Assert.False(caso.Value.Sucesso);
                 Assert.Equal(caso.Key, caso.Value.MensagemErro);
             }
-            Assert.Equal(0L, BancoTeste.Valor("select count(*) from integracao_controle where lote between 2201 and 2207"));
+            Assert.Equal(0L, BancoTeste.Valor("select count(*) from integracao_controle where lote between 2201 and 2208"));
         }
     }
 }

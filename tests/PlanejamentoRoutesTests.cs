@@ -30,7 +30,7 @@ namespace Importador.Tests
   {""Codigo"":501,""CodigoTerminal"":501,""codigoIntegracao"":""C501"",""codigoIntegracaoProximoTerminal"":""C502"",""CodigoProximoTerminal"":502,""SequenciaTerminal"":1,""Descricao"":""Terminal Centro"",
    ""HoraPrevistaChegada"":""2026-03-01T23:30:00"",""HoraPrevistaSaida"":""2026-03-01T23:40:00"",""Latitude"":""-23.5505"",""Longitude"":""-46.6333"",""Raio"":10,
    ""Itinerario"":[{""Latitude"":-23.5601,""Longitude"":-46.6402,""Sequencia"":2},{""Latitude"":-23.5505,""Longitude"":-46.6333,""Sequencia"":1}]},
-  {""Codigo"":502,""CodigoTerminal"":502,""codigoIntegracao"":""C502"",""SequenciaTerminal"":2,""Descricao"":""Terminal Bairro"",
+  {""Codigo"":502,""CodigoTerminal"":502,""codigoIntegracao"":""C502"",""codigoIntegracaoProximoTerminal"":"""",""SequenciaTerminal"":2,""Descricao"":""Terminal Bairro"",
    ""HoraPrevistaChegada"":""2026-03-01T00:20:00"",""HoraPrevistaSaida"":""2026-03-01T00:25:00"",""Latitude"":""-23.6012"",""Longitude"":""-46.6801"",""Raio"":50,""Itinerario"":[]}]},
  {""Codigo"":7002,""Linha"":""200"",""Tabela"":""02"",""Jornada"":""1"",""Descricao"":""Linha 200 Bairro-Estacao"",""DataExecucao"":""2026-03-10T00:00:00"",""Terminais"":[
   {""Codigo"":502,""CodigoTerminal"":502,""codigoIntegracao"":""C502"",""codigoIntegracaoProximoTerminal"":""C503"",""CodigoProximoTerminal"":503,""SequenciaTerminal"":1,""Descricao"":""Terminal Bairro"",
@@ -43,7 +43,8 @@ namespace Importador.Tests
   {""Codigo"":601,""CodigoTerminal"":601,""codigoIntegracao"":""C601"",""codigoIntegracaoProximoTerminal"":""C602"",""CodigoProximoTerminal"":602,""SequenciaTerminal"":1,""Descricao"":""Terminal Sul"",
    ""HoraPrevistaChegada"":""2026-03-10T08:00:00"",""HoraPrevistaSaida"":""2026-03-10T08:10:00"",""Latitude"":""-23.7"",""Longitude"":""-46.7"",""Raio"":40,""Itinerario"":[]},
   {""Codigo"":602,""CodigoTerminal"":602,""codigoIntegracao"":""C602"",""SequenciaTerminal"":2,""Descricao"":""Terminal Oeste"",
-   ""HoraPrevistaChegada"":""2026-03-10T09:00:00"",""HoraPrevistaSaida"":""2026-03-10T09:05:00"",""Latitude"":""-23.8"",""Longitude"":""-46.8"",""Raio"":40,""Itinerario"":[]}]}
+   ""HoraPrevistaChegada"":""2026-03-10T09:00:00"",""HoraPrevistaSaida"":""2026-03-10T09:05:00"",""Latitude"":""-8.05"",""Longitude"":""-34.9"",""Raio"":40,""Itinerario"":[]}]},
+ {""Codigo"":0,""Linha"":""310"",""Tabela"":""05"",""Jornada"":""1"",""Descricao"":""Linha 310 sem codigo"",""DataExecucao"":""2026-03-10T00:00:00"",""Terminais"":null}
 ]";
 
         static readonly string[] CamposLinhas = { "CODIGO", "CODIGOLINHA", "CODIGOTABELA", "CODIGOJORNADA", "DATAEXECUCAO", "DESCRICAO", "DELTAINICIO" };
@@ -227,13 +228,29 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             Assert.Equal($"{Grupo("502")}>{Grupo("503")}:-23601200 -46680100,-23620300 -46699900", Enlace("T2"));
         }
 
+        [Fact]
+        public void LoteQueAApiRecusaNaoTomaOsItinerariosDoAnterior()
+        {
+            var campos = CamposLinhas.Concat(new[] { "TIPOVEICULO", "VIAGENS", "CODIGOVEICULO" }).ToArray();
+            Assert.True(Enviar(8010, Tabela("LINHASTABELAIMP", campos, new[] { "X1", "200", "02", "1", "10/03/2026 00:00:00", "x", "0", "ONIBUS", "1", "V8101" }),
+                                     Tabela("LINHASTERMINAISIMP", CamposTerminais, new[] { "X1", "999", "10/03/2026 05:00:00", "10/03/2026 05:05:00", "x" })).Sucesso);
+            BancoTeste.Definir("TokenRoutes", "outro");
+            var r = Enviar(8011, Tabela("LINHASTABELAIMP", campos, new[] { "X2", "200", "07", "1", "10/03/2026 00:00:00", "x", "0", "ONIBUS", "1", "V8101" }),
+                                 Tabela("LINHASTERMINAISIMP", CamposTerminais, new[] { "X2", "502", "10/03/2026 10:00:00", "10/03/2026 10:05:00", "a" },
+                                                                               new[] { "X2", "503", "10/03/2026 11:00:00", "10/03/2026 11:05:00", "b" }));
+
+            Assert.True(r.Sucesso, r.MensagemErro);
+            // The link 502>503 of the second trip, without the itinerary of the first batch's plan.
+            Assert.Equal($"{Grupo("502")}>{Grupo("503")}:", Enlace("X2"));
+        }
+
         /// <summary>
         /// The link of the trip's planning line: "start group>end group:lat long,…" in sequence.
         /// </summary>
         static string Enlace(string viagem)
         {
             return (string)BancoTeste.Valor($@"select string_agg(e.codigogrupoentidadeini || '>' || e.codigogrupoentidadefim || ':' ||
-                (select string_agg(i.latitude || ' ' || i.longitude, ',' order by i.sequencia) from linhas_enlaces_itinerarios i where i.codigoenlace = e.codigo), ';')
+                coalesce((select string_agg(i.latitude || ' ' || i.longitude, ',' order by i.sequencia) from linhas_enlaces_itinerarios i where i.codigoenlace = e.codigo), ''), ';')
                 from linhas_enlaces e join linhas_tabelas lt on lt.codigo_linha = e.codigolinha
                 where lt.codigo_empresa = 80 and lt.identificador_integra_cliente = '{viagem}'");
         }
@@ -261,6 +278,13 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             Assert.Equal(enviadas.Replace("|100|", "|900|"), Registros(r.IdentificadorLote, 8101));
             Assert.Equal(paradas, Registros(r.IdentificadorLote, 8102));
 
+            // A stop record that cannot register its terminal (no terminal value) fails the batch.
+            BancoTeste.Definir("TokenRoutes", "outro");
+            r = Enviar(8009, linhas("100"), Tabela("LINHASTERMINAISIMP", CamposTerminais, new[] { "U1" }));
+            Assert.Equal("Erro no recebimento do lote: InvalidOperationException", r.MensagemErro);
+            Assert.Equal(0L, BancoTeste.Valor("select count(*) from integracao_controle where lote = 8009"));
+            BancoTeste.Definir("TokenRoutes", Token);
+
             // A vehicle change in the batch: the API is not called.
             int chamadas = Chamadas();
             r = Enviar(8004, linhas("100"), terminais(), Tabela("TROCAVEICULOIMP", new[] { "CODIGOLINHA", "CODIGOVEICULO" }, new[] { "100", "V1" }));
@@ -286,19 +310,23 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
         public void VariasTabelasDeLinhasERotasSemParadas()
         {
             // Three LINHASTABELAIMP tables become one; the route the plan holds without stops
-            // takes its code and description and keeps the stops sent; DELTAINICIO shifts the plan's
-            // stops (900 s); a trip the plan does not hold stays as sent.
+            // takes its code and description and keeps the stops sent (one with code 0 takes only the
+            // description); DELTAINICIO shifts the plan's stops (900 s); a trip the plan does not
+            // hold stays as sent.
             var r = Enviar(8006,
                 Tabela("LINHASTABELAIMP", CamposLinhas, new[] { "W3", "300", "03", "1", "10/03/2026 00:00:00", "enviada 3", "0" }),
                 Tabela("LINHASTABELAIMP", CamposLinhas, new[] { "W4", "400", "04", "1", "10/03/2026 00:00:00", "enviada 4", "900" }),
-                Tabela("LINHASTABELAIMP", CamposLinhas, new[] { "W9", "900", "09", "1", "10/03/2026 00:00:00", "enviada 9", "0" }),
+                Tabela("LINHASTABELAIMP", CamposLinhas, new[] { "W9", "900", "09", "1", "10/03/2026 00:00:00", "enviada 9", "0" },
+                                                        new[] { "W5", "310", "05", "1", "10/03/2026 00:00:00", "enviada 5", "0" }),
                 Tabela("LINHASTERMINAISIMP", CamposTerminais, new[] { "W3", "997", "10/03/2026 05:00:00", "10/03/2026 05:05:00", "velho 3" }));
 
             Assert.True(r.Sucesso, r.MensagemErro);
-            Assert.Equal("W3|300|03|1|10/03/2026 00:00|Linha 300 sem paradas|0|7003;W4|400|04|1|10/03/2026 00:00|Linha 400|900|7004;W9|900|09|1|10/03/2026 00:00|enviada 9|0",
-                         Registros(r.IdentificadorLote, 8101));
+            Assert.Equal("W3|300|03|1|10/03/2026 00:00|Linha 300 sem paradas|0|7003;W4|400|04|1|10/03/2026 00:00|Linha 400|900|7004;W9|900|09|1|10/03/2026 00:00|enviada 9|0;" +
+                         "W5|310|05|1|10/03/2026 00:00|Linha 310 sem codigo|0", Registros(r.IdentificadorLote, 8101));
             Assert.Equal("W3|997|10/03/2026 05:00|10/03/2026 05:05|velho 3;W4|601|10/03/2026 08:15|10/03/2026 08:25|Terminal Sul;W4|602|10/03/2026 09:15|10/03/2026 09:20|Terminal Oeste",
                          Registros(r.IdentificadorLote, 8102));
+            // The new terminal's shape in millionths of a degree, whatever the digits of its degrees.
+            Assert.Equal("-8050000 -34900000", BancoTeste.Valor("select f.centro_latitude || ' ' || f.centro_longitude from formas f join tab_vert_rep_formas rf on rf.codigo_forma = f.codigo where rf.codigo_grupo = " + Grupo("602")));
         }
     }
 }

@@ -24,20 +24,19 @@ namespace ImportadorDA.Controller
         /// </summary>
         public int ReceberLote(LoteExportacao lote, out List<String> mensagens)
         {
-            Logger.Log("lote.CodigoLote = " + lote.CodigoLote.ToString());
+            Logger.Log("lote.CodigoLote = " + lote?.CodigoLote.ToString());
 
 
             // Null entries are counted only to be logged; they are removed below before any other
             // step reads the list.
-            if (lote.Tabelas.Count(x => x == null) > 0)
+            if (lote?.Tabelas != null && lote.Tabelas.Count(x => x == null) > 0)
             {
                 Logger.Log("Existem tabelas nulas");
             }
 
 
-            // This runs before the null check on lote further down, so a null lote throws here,
-            // outside the try, instead of reaching the "lote nulo" message.
-            lote.Tabelas.RemoveAll(x => x == null);
+            // A null lote or table list passes on to the checks inside the try, which report it.
+            lote?.Tabelas?.RemoveAll(x => x == null);
 
 
 
@@ -46,7 +45,7 @@ namespace ImportadorDA.Controller
             LogImportacaoCrua(lote);
             LogImportacaoSimulador(lote);
 
-            if (Config.Configuracao.UtilizaPlanejamentoRoutes || Config.Configuracao.UtilizaPlanejamentoColeta)
+            if (lote?.Tabelas != null && (Config.Configuracao.UtilizaPlanejamentoRoutes || Config.Configuracao.UtilizaPlanejamentoColeta))
             {
                 // The serialized batch is taken before garage extraction, so jsonLote holds the
                 // values as they arrived, without the added garage stops.
@@ -73,6 +72,9 @@ namespace ImportadorDA.Controller
                 {
                     mensagens = new List<string>();
                     m_IndiceRegistrosAssociacao = new Dictionary<int, Dictionary<string, RegistroCampoEntity>>();
+                    // Cleared so that a failure before CriarLote does not touch the previous batch.
+                    m_Lote = null;
+                    bool aplicada = false;
 
                     try
                     {
@@ -142,6 +144,7 @@ namespace ImportadorDA.Controller
                         m_Lote = this.CriarLote(DAO, lote);
 
                         // Início - processamento do Planejamento
+                        json = null;
                         if (Config.Configuracao.UtilizaPlanejamentoRoutes || Config.Configuracao.UtilizaPlanejamentoColeta)
                         {
                             int indexVeiculo = lote.Tabelas.FindIndex(p => p.Descricao == "TROCAVEICULOIMP");
@@ -156,7 +159,7 @@ namespace ImportadorDA.Controller
                                     var LinhasEnlace = lote.Linhas.Select(x => x.Enlaces).ToList();
                                     // json holds one Enlaces entry per line and is passed to every
                                     // script in ExecutarScripts. If this branch does not run, json
-                                    // keeps whatever value an earlier call left in it.
+                                    // stays null for this batch.
                                     json = Newtonsoft.Json.JsonConvert.SerializeObject(LinhasEnlace);
                                 }
                             }
@@ -194,6 +197,7 @@ namespace ImportadorDA.Controller
 
                         Logger.Log("Aplicando a transação.");
                         DAO.AplicarTransacao();
+                        aplicada = true;
 
 
                         ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] = null;
@@ -221,9 +225,13 @@ namespace ImportadorDA.Controller
                     {
                         Logger.Error(ex); DAO.CancelarTransacao();
                         mensagens.Add("Erro no recebimento do lote: " + ex.GetType().Name);
-                        // If the exception came before CriarLote ran, m_Lote is still null on a
-                        // first call, or it still points to a previous batch.
-                        m_Lote.Codigo = -1;
+                        // Before the commit the batch failed (-1); after it, its data stay
+                        // stored and it keeps its code.
+                        if (!aplicada)
+                        {
+                            m_Lote = m_Lote ?? new TabelasVerticais.Entity.LoteEntity();
+                            m_Lote.Codigo = -1;
+                        }
                     }
                     finally
                     {

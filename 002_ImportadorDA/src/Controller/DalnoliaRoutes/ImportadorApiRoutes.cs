@@ -18,7 +18,8 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
     class ImportadorApiRoutes
     {
         /// <summary>
-        /// Read once per instance; the HttpClient belongs to this instance.
+        /// Read once per instance; the HttpClient belongs to this instance and is disposed once
+        /// the request is done.
         /// </summary>
         private readonly string urlroutes = Configuracao.UrlApi;
         private readonly HttpClient client = new HttpClient();
@@ -35,6 +36,10 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
             {
                 Logger.Log("Falha ao buscar Planejamento na Api Dalnolia:" + e);
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
         public void GetApiRoutes(LoteExportacao lote)
         {
@@ -46,7 +51,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
             var tempTabelas = lote.Tabelas.Where(x => x.Descricao == "LINHASTABELAIMP").ToList();
             var indexTerminaisIMP = lote.Tabelas.FindIndex(x => x.Descricao == "LINHASTERMINAISIMP");
 
-            List<List<ValorCampo>> tempLinhas = new List<List<ValorCampo>>();
+            List<RegistroTabela> tempLinhas = new List<RegistroTabela>();
 
             if (tempTabelas != null && tempTabelas.Any())
             {
@@ -92,7 +97,8 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                         {
                             ListaRotas.Add(newRota);
                         }
-                        tempLinhas.Add(ValoresLinhas);
+                        // The whole record is kept, so its shapes stay with its values.
+                        tempLinhas.Add(table.Registros.First(x => x.Valores == ValoresLinhas));
                     }
 
                 }
@@ -110,7 +116,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                 // The first table's rows are replaced by the rows of all matching tables, in the
                 // order they were read.
                 tempTabelas.FirstOrDefault().Registros.Clear();
-                tempLinhas.ForEach(x => tempTabelas.FirstOrDefault().Registros.Add(new RegistroTabela() { Valores = x }));
+                tempLinhas.ForEach(x => tempTabelas.FirstOrDefault().Registros.Add(x));
 
                 // Process-wide setting: this also affects every other HTTP connection the process
                 // makes.

@@ -18,11 +18,12 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
     {
         public ImportadorTerminaisController(IProvedorDAO DAO, LoteExportacao lote)
         {
-            // No terminal table means nothing to insert; the constructor does nothing.
+            // No terminal table means nothing to insert; the constructor does nothing. A record
+            // that fails stops the batch's import.
             var indexTerminaisIMP = lote.Tabelas.FindIndex(x => x.Descricao == "LINHASTERMINAISIMP");
 
-            if (indexTerminaisIMP != -1)
-                InserirRegistros(DAO, lote);
+            if (indexTerminaisIMP != -1 && !InserirRegistros(DAO, lote))
+                throw new InvalidOperationException("Falha ao cadastrar os terminais do lote.");
         }
 
         /// <summary>
@@ -97,8 +98,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                         {
                                             enlace.CodigoGrupoTerminalInicial = codigoTerminalProximo.Codigo_Grupo;
                                             // A link whose start and end are the same terminal
-                                            // gets only its start group set.
-                                            continue;
+                                            // gets both groups set.
                                         }
                                         if (enlace.CodigoTerminalFinal == codigoTerminalProximo.Valor_String)
                                         {
@@ -129,7 +129,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                 if (!listaCodigoGrupoTerminal.ContainsKey(tabelaRepositorioCodigo.Valor_String))
                                     listaCodigoGrupoTerminal.Add(tabelaRepositorioCodigo.Valor_String, tabelaRepositorioCodigo.Codigo);
 
-                                var tabelaRepositorioDescricao = CriarNovaTabelaRepositorio((!string.IsNullOrEmpty(registro.Valores[indexOfValuesDescricaoTerminal].Valor)) ? registro.Valores[indexOfValuesDescricaoTerminal].Valor : "Terminal Sem Descricao", 0,
+                                var tabelaRepositorioDescricao = CriarNovaTabelaRepositorio((!string.IsNullOrEmpty(registro.Valores.ElementAtOrDefault(indexOfValuesDescricaoTerminal)?.Valor)) ? registro.Valores[indexOfValuesDescricaoTerminal].Valor : "Terminal Sem Descricao", 0,
                                                            Configuracao.CodigoTabelaTerminais,
                                                            Configuracao.CampoDescricaoTerminais);
 
@@ -149,7 +149,6 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                         if (enlace.CodigoTerminalInicial == tabelaRepositorioCodigo.Valor_String)
                                         {
                                             enlace.CodigoGrupoTerminalInicial = tabelaRepositorioCodigo.Codigo_Grupo;
-                                            continue;
                                         }
                                         if (enlace.CodigoTerminalFinal == tabelaRepositorioCodigo.Valor_String)
                                         {
@@ -172,18 +171,11 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                     // enlarged to that minimum.
                                     importadorForma.Raio = forma.Raio > Configuracao.RaioMinimoFormasIntegracao ? forma.Raio : Configuracao.RaioMinimoFormasIntegracao;
 
-                                    // The coordinate is kept as its first 9 characters, or padded
-                                    // with zeros to 9, and then read as an integer. Sign and
-                                    // decimal point are included in the count; for example,
-                                    // 12.345678 becomes 123456780. The length then decides the
-                                    // scale of the result.
-                                    importadorForma.CentroLatitude = int.Parse((forma.Latitude.ToString().Length <= 8
-                                                                               ? forma.Latitude.ToString().PadRight(9, '0')
-                                                                               : forma.Latitude.ToString().Substring(0, 9)));
+                                    // The shape's coordinates are already in millionths of a
+                                    // degree, as the centre is stored.
+                                    importadorForma.CentroLatitude = forma.Latitude;
 
-                                    importadorForma.CentroLongitude = int.Parse((forma.Longitude.ToString().Length <= 8
-                                                                                ? forma.Longitude.ToString().PadRight(9, '0')
-                                                                                : forma.Longitude.ToString().Substring(0, 9)));
+                                    importadorForma.CentroLongitude = forma.Longitude;
 
                                     var formaInserida = importadorForma;
                                     // Inserted before the link record, because that record needs

@@ -3,6 +3,7 @@ using ImportadorDA.Contract;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using TabelasVerticais.API;
 using TabelasVerticais.Entity;
@@ -60,7 +61,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     Logger.Log($"CODIGOROUTES: {item.Codigo}");
                 }
                 else if (indexRouteCodigoRoutes != -1)
-                    Logger.Log("CODIGOROUTES: " + TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRouteCodigoRoutes].Valor);
+                    Logger.Log("CODIGOROUTES: " + TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores.ElementAtOrDefault(indexRouteCodigoRoutes)?.Valor);
 
                 if (indexRouteDescricao != -1 && item.Descricao != null)
                 {
@@ -180,7 +181,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                 }
 
                 List<string> context = new List<string>();
-                context = TabelaLinhasTerminaisImp.Campos.ToList();
+                context = TabelaLinhasTerminaisImp?.Campos.ToList() ?? context;
                 List<string> contextLinha = new List<string>();
 
                 Logger.Log("Processando LINHASTERMINAISIMP Routes");
@@ -252,19 +253,18 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                 Logger.Log("Valor " + cont.ToString());
                             }
                         }
-                        // Coordinates are stored as 9-digit integers built from the text with the
-                        // dot removed, cut or padded with zeros. Example: "-23.5505" becomes
-                        // "-235505" and then "-23550500".
+                        // Coordinates are stored in millionths of a degree, cut after the sixth
+                        // decimal. Example: "-23.5505" becomes -23550500 and "-8.05" -8050000.
                         r.Formas.Add(new ValorForma()
                         {
                             CodigoTerminal = i.CodigoTerminal,
                             Descricao = i.Descricao,
-                            Latitude = int.Parse(i.Latitude.Count() > 9 ? i.Latitude.Replace(".", "").Substring(0, 9) : i.Latitude.Replace(".", "").PadRight(9, '0')),
-                            Longitude = int.Parse(i.Longitude.Count() > 9 ? i.Longitude.Replace(".", "").Substring(0, 9) : i.Longitude.Replace(".", "").PadRight(9, '0')),
+                            Latitude = (int)(decimal.Parse(i.Latitude, CultureInfo.InvariantCulture) * 1000000),
+                            Longitude = (int)(decimal.Parse(i.Longitude, CultureInfo.InvariantCulture) * 1000000),
                             Raio = i.Raio
                         });
 
-                        TabelaLinhasTerminaisImp.Registros.Add(r);
+                        TabelaLinhasTerminaisImp?.Registros.Add(r);
 
                     }
                 }
@@ -291,15 +291,15 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                             enlace.CodigoTerminalFinal = terminal?.codigoIntegracaoProximoTerminal;
                             enlace.DescricaoInicial = terminal.Descricao;
                             // The final description is the description of the stop whose Codigo
-                            // matches CodigoProximoTerminal.
-                            enlace.DescricaoFinal = terminal?.codigoIntegracaoProximoTerminal != null ? terminal.codigoIntegracaoProximoTerminal != null ? rota.Terminais[rota.Terminais.FindIndex(x => x.Codigo.ToString() == terminal.CodigoProximoTerminal.ToString())].Descricao : null : null;
+                            // matches CodigoProximoTerminal, null when no stop does.
+                            enlace.DescricaoFinal = terminal?.codigoIntegracaoProximoTerminal != null ? terminal.codigoIntegracaoProximoTerminal != null ? rota.Terminais.FirstOrDefault(x => x.Codigo.ToString() == terminal.CodigoProximoTerminal.ToString())?.Descricao : null : null;
                             enlace.HoraPrevistaChegada = terminal.HoraPrevistaChegada;
                         } else
                         {
                             enlace.CodigoTerminalInicial = terminal.CodigoTerminal.ToString();
                             enlace.CodigoTerminalFinal = terminal?.CodigoProximoTerminal.ToString();
                             enlace.DescricaoInicial = terminal.Descricao;
-                            enlace.DescricaoFinal = terminal?.codigoIntegracaoProximoTerminal != null ? terminal.codigoIntegracaoProximoTerminal != null ? rota.Terminais[rota.Terminais.FindIndex(x => x.Codigo.ToString() == terminal.CodigoProximoTerminal.ToString())].Descricao : null : null;
+                            enlace.DescricaoFinal = terminal?.codigoIntegracaoProximoTerminal != null ? terminal.codigoIntegracaoProximoTerminal != null ? rota.Terminais.FirstOrDefault(x => x.Codigo.ToString() == terminal.CodigoProximoTerminal.ToString())?.Descricao : null : null;
                             enlace.HoraPrevistaChegada = terminal.HoraPrevistaChegada;
                         }
 
@@ -308,11 +308,10 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                         // arrive in.
                         terminal.Itinerario.OrderBy(x => x.Sequencia).ToList().ForEach(itinerario => {
                             ValorEnlaceItinerario itin = new ValorEnlaceItinerario();                            
-                            // Coordinates are converted to integers through their text form with
-                            // commas removed; strings longer than 11 characters are first cut to
-                            // 10 characters.
-                            itin.Latitude = itinerario.Latitude.ToString().Length <= 11 ? int.Parse(itinerario.Latitude.ToString().Replace(",", "")) : int.Parse(itinerario.Latitude.ToString().Substring(0, 10).Replace(",", ""));
-                            itin.Longitude = itinerario.Longitude.ToString().Length <= 11 ? int.Parse(itinerario.Longitude.ToString().Replace(",", "")) : int.Parse(itinerario.Longitude.ToString().Substring(0, 10).Replace(",", ""));
+                            // Coordinates are converted to millionths of a degree, cut after the
+                            // sixth decimal, as the stops' shapes.
+                            itin.Latitude = (int)((decimal)itinerario.Latitude * 1000000);
+                            itin.Longitude = (int)((decimal)itinerario.Longitude * 1000000);
                             itin.Sequencia = itinerario.Sequencia;
                             enlace.AddItinerario(itin);
                         });
