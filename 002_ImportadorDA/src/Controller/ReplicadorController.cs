@@ -101,6 +101,8 @@ namespace ImportadorDA.Controller
             }
             finally
             {
+                // The consumer thread owns the client, so it releases it when it ends.
+                m_Client?.Abort();
                 Logger.End();
             }
         }
@@ -119,8 +121,9 @@ namespace ImportadorDA.Controller
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
-                    // The client is dropped after a failure so the next batch builds a new proxy
-                    // instead of reusing one that may be faulted.
+                    // The client is aborted and dropped after a failure so the next batch builds a
+                    // new proxy instead of reusing one that may be faulted.
+                    m_Client?.Abort();
                     m_Client = null;
                 }
             }

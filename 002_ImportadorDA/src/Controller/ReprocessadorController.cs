@@ -115,6 +115,7 @@ namespace ImportadorDA.Controller
                     Logger.End();
                 }
             }
+            erros.ForEach(x => Logger.Error(x));
             DAO.DesconectarBaseFisica();
         }
 

@@ -161,7 +161,7 @@ namespace ImportadorDA.Controller
                     m_PluginFuncao.Dispose();
                 }
                 catch { }
-                m_PluginImportacao = null;
+                m_PluginFuncao = null;
             }
             m_Assembly = null;
         }
@@ -203,14 +203,16 @@ namespace ImportadorDA.Controller
         {
             Logger.Start(this, "ExecutarFuncao");
             // The out value must be assigned before the try. If the plug-in throws, the method
-            // returns false and nothing is logged.
+            // logs it and returns false with the error's message.
             mensagemErro = null;
             try
             {
                 return m_PluginFuncao.Executar(parametros, resultado, out mensagemErro);
             }
-            catch (Exception)
+            catch (Exception e)
             {                
+                mensagemErro = Logger.ErrorMessage(e);
+                Logger.Error(e);
             }
             finally
             {

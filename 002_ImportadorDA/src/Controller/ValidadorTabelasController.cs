@@ -71,8 +71,8 @@ namespace ImportadorDA.Controller
                 // Leitura dos registros da aba
                 foreach (RegistroTabela registroTab in tabelaExp.Registros)
                 {
-                    // A null record is reported with the count of non-null records seen so far,
-                    // because the counter is incremented only after this check.
+                    // The counter is the record's position, null records included.
+                    iNuRegistro++;
                     if (registroTab == null)
                     {
                         mensagens.Add(tabelaExp.Descricao + ": Registro " + iNuRegistro.ToString() + " é nulo.");
@@ -83,7 +83,6 @@ namespace ImportadorDA.Controller
                     // One flag per sent column, used to detect two values claiming the same
                     // sequence in one record.
                     bool[] arrCampos = new bool[iNuCampos];
-                    iNuRegistro++;
 
                     if (registroTab.Valores == null || registroTab.Valores.Count == 0)
                     {
@@ -94,7 +93,6 @@ namespace ImportadorDA.Controller
 
                     try
                     {
-                        int iNuSeqRegistro = 0;
                         // Leitura dos campos da aba
                         for (int i = 0; i < registroTab.Valores.Count; i++)
                         {
@@ -109,9 +107,8 @@ namespace ImportadorDA.Controller
                             // verifica se excedeu o número máximo de colunas
                             if (iCampo >= camposReais.Length || iCampo >= arrCampos.Length || iCampo < 0)
                             {
-                                // iNuSeqRegistro counts only values that passed every check, so it
-                                // is not the value's position in Valores.
-                                mensagens.Add(tabelaExp.Descricao + ": Valor " + iNuSeqRegistro.ToString() + " do registro " + iNuRegistro.ToString()
+                                // The value is named by its position in Valores.
+                                mensagens.Add(tabelaExp.Descricao + ": Valor " + (i + 1).ToString() + " do registro " + iNuRegistro.ToString()
                                              + " define uma seqüência (" + valor.Sequencia.ToString() + ") inválida.");
                                 retorno = false;
                                 continue;
@@ -149,8 +146,6 @@ namespace ImportadorDA.Controller
                                 retorno = false;
                                 continue;
                             }
-
-                            iNuSeqRegistro++;
                         }
                     }
                     catch (Exception ex)
@@ -267,16 +262,15 @@ namespace ImportadorDA.Controller
                 bool retorno = true;
 
                 // percorre todas as tabelas do lote, para validar a estrutura deles e buscar o id
-                int iTab = 1;
+                int iTab = 0;
                 foreach (TabelaExportacao tabExp in lote.Tabelas)
                 {
+                    iTab++;
                     Logger.Debug("Validando tabela " + tabExp.Descricao);
 
                     // verificar se a descrição das tabelas estão vazias
                     if (string.IsNullOrEmpty(tabExp.Descricao))
                     {
-                        // iTab is never incremented, so every empty-description message reports
-                        // table 1.
                         mensagens.Add("Tabela " + iTab.ToString() + " do lote está com a descrição vazia.");
                         retorno = false;
                         continue;
@@ -309,10 +303,10 @@ namespace ImportadorDA.Controller
                     tabExp.CamposReais = new List<CampoEntity>();
 
                     // verificar se as colunas (campos) estão vazias
-                    int iCampos = 1;
-                    // iCampos is never incremented, so empty-name messages always say field 1.
+                    int iCampos = 0;
                     foreach (string campo in tabExp.Campos)
                     {
+                        iCampos++;
 
                         if (string.IsNullOrEmpty(campo))
                         {

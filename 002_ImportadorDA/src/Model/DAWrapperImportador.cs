@@ -237,9 +237,8 @@ namespace ImportadorDA.Model
 		}
 		
 		/// <summary>
-		/// One row per field of an index, and rows are grouped by codigo_indice. The index object
-		/// is added to the result once per row, so an index with two fields appears twice in the
-		/// list.
+		/// One row per field of an index, and rows are grouped by codigo_indice. Each index object
+		/// is added to the result once, with all its fields.
 		/// </summary>
 		public List<IndiceTabelaEntity> CarregarIndices(int empresa)
 		{
@@ -261,9 +260,9 @@ namespace ImportadorDA.Model
 					i.Tabela = TabelaEntity.Cache[(int)indice.codigo_tabela];
 					i.Tabela.Indices.Add(i);
 					cache[i.Codigo] = i;
+					retorno.Add(i);
 				}
 				i.Campos.Add(CampoEntity.Cache[(int)indice.codigo_campo]);
-				retorno.Add(i);
 			}
 			return retorno;
 		}
@@ -692,7 +691,8 @@ namespace ImportadorDA.Model
 			try
 			{
 				var lote = CarregarLote(chaveEstrangeira, true);
-				var tabelas = CarregarTabelas(lote);
+				// A code with no batch has no rows.
+				var tabelas = lote == null ? new List<TabelaEntity>() : CarregarTabelas(lote);
 				var resultado = new List<TabelasVerticais.Entity.RegistroHorizontalEntity>();
 				foreach (var tabela in tabelas)
 				{
@@ -793,25 +793,23 @@ namespace ImportadorDA.Model
 					for (int i = 0; i < resultados.Count; i++)
 					{
 						object[] row = (object[])resultados[i];
-						for (int j = 0; j < row.Length; j++ )
+						// One record per row.
+						var registro = new RegistroHorizontalEntity();
+						registro.CodigoGrupo = Convert.ToInt32(row[0]);
+						registro.CodigoControle = Convert.ToInt32(row[1]);
+						var k = 2;
+						foreach (var campo in tabela.Campos)
 						{
-							var registro = new RegistroHorizontalEntity();
-							registro.CodigoGrupo = Convert.ToInt32(row[0]);
-							registro.CodigoControle = Convert.ToInt32(row[1]);
-							var k = 2;
-							foreach (var campo in tabela.Campos)
-							{
-								var rc = new RegistroCampoEntity();
-								rc.Campo = campo;
-								rc.Registro = registro;
-								var s = Convert.ToString( row[k++] );
-								rc.Valor = s;
-								registro.Registros.Add(rc);
-								registro.ValoresNome[campo.Descricao] = s;
-								registro.ValoresCodigo[campo.Codigo] = s;
-							}
-							retorno.Add(registro);
+							var rc = new RegistroCampoEntity();
+							rc.Campo = campo;
+							rc.Registro = registro;
+							var s = Convert.ToString( row[k++] );
+							rc.Valor = s;
+							registro.Registros.Add(rc);
+							registro.ValoresNome[campo.Descricao] = s;
+							registro.ValoresCodigo[campo.Codigo] = s;
 						}
+						retorno.Add(registro);
 					}
 				}
 				return retorno;

@@ -116,12 +116,15 @@ namespace ImportadorDA.Model
 
         public void Log(LogLevel level, string message)
         {
-            Write(streamLog, message);
+            // The field is read under the lock, so a rollover on another thread is not missed.
+            lock (writeLock)
+                Write(streamLog, message);
         }
 
         public void Assert(string message)
         {
-            Write(streamAssert, message);
+            lock (writeLock)
+                Write(streamAssert, message);
         }
 
         #endregion
