@@ -9,7 +9,8 @@ namespace Importador.Tests
     /// <summary>
     /// 001 PluginIdentificarSetor through ExecutarFuncao. Two sectors of one type (SERVICO
     /// "SETORTESTE1000") and company 2: 1001 a square from -23.55/-46.64 to -23.54/-46.63, 1002
-    /// the same square 0.02° further north (-23.53 to -23.52).
+    /// the same square 0.02° further north (-23.53 to -23.52); company 3 has sector 1003 of the
+    /// same type on 1001's square.
     /// </summary>
     public class BrirobexTests
     {
@@ -27,12 +28,13 @@ namespace Importador.Tests
                  (1015,1001,'RAIO',6,'F','F','T','F','F') on conflict do nothing;
                 insert into tab_vert_scripts values (1001,1001,1,'setor',convert_to('PluginFuncaoBrirobex.dll, PluginIdentificarSetor','UTF8'),'F') on conflict do nothing;
                 insert into setores_tipo values (1001,'F','" + Servico + @"') on conflict do nothing;
-                insert into macrosetores values (1001,'Macro Teste','MT','F',2) on conflict do nothing;
-                insert into setores values (1001,'Setor Um','S1','ID-1001',1001,1001,'F'),(1002,'Setor Dois','S2','ID-1002',1001,1001,'F') on conflict do nothing;
-                insert into setores_areas values (1001,1001),(1002,1002) on conflict do nothing;
+                insert into macrosetores values (1001,'Macro Teste','MT','F',2),(1003,'Macro Tres','M3','F',3) on conflict do nothing;
+                insert into setores values (1001,'Setor Um','S1','ID-1001',1001,1001,'F'),(1002,'Setor Dois','S2','ID-1002',1001,1001,'F'),(1003,'Setor Tres','S3','ID-1003',1001,1003,'F') on conflict do nothing;
+                insert into setores_areas values (1001,1001),(1002,1002),(1003,1003) on conflict do nothing;
                 insert into setores_areas_coordenadas values
                  (1001,1001,-23550000,-46640000),(1002,1001,-23540000,-46640000),(1003,1001,-23540000,-46630000),(1004,1001,-23550000,-46630000),
-                 (1005,1002,-23530000,-46640000),(1006,1002,-23520000,-46640000),(1007,1002,-23520000,-46630000),(1008,1002,-23530000,-46630000)
+                 (1005,1002,-23530000,-46640000),(1006,1002,-23520000,-46640000),(1007,1002,-23520000,-46630000),(1008,1002,-23530000,-46630000),
+                 (1009,1003,-23550000,-46640000),(1010,1003,-23540000,-46640000),(1011,1003,-23540000,-46630000),(1012,1003,-23550000,-46630000)
                  on conflict do nothing;");
         }
 
@@ -82,6 +84,10 @@ namespace Importador.Tests
             Assert.Equal("ID-1001", Identificar(-23.5405, -46.635, 2000));
             // Outside both boxes and far from every edge.
             Assert.Null(Identificar(-23.60, -46.70, 200));
+            // Another company asking for the same type on the same day gets its own sectors.
+            PluginSharedMemory.Session["CodigoEmpresa"] = 3;
+            Assert.Equal("ID-1003", Identificar(-23.545, -46.635, 50));
+            PluginSharedMemory.Session["CodigoEmpresa"] = 2;
         }
 
         private static string Identificar(double latitude, double longitude, double raio)

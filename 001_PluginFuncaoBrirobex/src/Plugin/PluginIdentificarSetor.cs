@@ -78,12 +78,12 @@ namespace PluginFuncaoBrirobex.Plugin
 
                 // carregar setores
                 List<Setores> setores;
-                // Sectors are cached by service type only, not by company, so the first company to
-                // ask fills the entry for that type.
-                if (!s_SetoresTipo.TryGetValue(servico, out setores))
+                // Sectors are cached by company and service type.
+                string chaveSetores = codigoEmpresa + "|" + servico;
+                if (!s_SetoresTipo.TryGetValue(chaveSetores, out setores))
                 {
                     setores = m_DAO.CarregarSetores(codigoEmpresa, servico);
-                    s_SetoresTipo[servico] = setores;
+                    s_SetoresTipo[chaveSetores] = setores;
                 }
                 Setores setorEncontrado = null;
                 double distMin = double.MaxValue;
@@ -141,12 +141,13 @@ namespace PluginFuncaoBrirobex.Plugin
         }
 
         /// <summary>
-        /// Reports the result of the first area that matches; distancia holds that area's value, or
-        /// the last area's when none matches.
+        /// Checks every area and reports the smallest distance of those that match, so an area
+        /// that contains the point (-1) wins; double.MaxValue when none matches.
         /// </summary>
         private bool ValidarAreas(Setores setor, Circulo alvo, out double distancia)
         {
             distancia = double.MaxValue;
+            bool achou = false;
 
             List<Area> areas;
             if (!s_AreasSetores.TryGetValue(setor, out areas))
@@ -156,10 +157,14 @@ namespace PluginFuncaoBrirobex.Plugin
             }
             foreach (var area in areas)
             {
-                if (area.Validar(alvo, out distancia))
-                    return true;
+                double distanciaArea;
+                if (area.Validar(alvo, out distanciaArea) && distanciaArea < distancia)
+                {
+                    distancia = distanciaArea;
+                    achou = true;
+                }
             }
-            return false;
+            return achou;
         }
 
         /// <summary>
