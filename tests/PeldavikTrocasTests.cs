@@ -187,6 +187,27 @@ insert into gruposcontrole_veiculos values (5001,5001,4001,4001);");
         }
 
         [Fact]
+        public void TrocaDeTripulacaoQueFalhaNaoApagaATripulacaoAntiga()
+        {
+            Planejado(Planejar(5051, "26/05/2025", "551", "552"));
+            BancoTeste.Executar("update linhas_cobradores set saida_prevista = null where codigo_linhas_tabelas = (select codigo from linhas_tabelas where identificador_tabela = '552')");
+            string longo = new string('A', 201);
+
+            // 552: its conductor has no exit time and the record fails; 551: the new conductor's
+            // name does not fit and the save fails; 552: the same for a driver.
+            Enviar(5052, Tabela("LINHASCOBRADORIMP", Chave + "CODIGOCOBRADOR|APELIDOCOBRADOR|ENTRADAPREVISTA|SAIDAPREVISTA",
+                "L4001|552|1|26/05/2025 00:00:00|C5002|BIA|26/05/2025 10:40:00|26/05/2025 11:30:00",
+                "L4001|551|1|26/05/2025 00:00:00|C5001|" + longo + "|26/05/2025 08:40:00|26/05/2025 09:30:00"));
+            Enviar(5053, Tabela("LINHASMOTORISTAIMP", Chave + "CODIGOMOTORISTA|APELIDOMOTORISTA|ENTRADAPREVISTA|SAIDAPREVISTA",
+                "L4001|552|1|26/05/2025 00:00:00|M5002|" + longo + "|26/05/2025 09:50:00|26/05/2025 11:30:00"));
+
+            Func<string, string> tripulacao = papel => Valor("select string_agg(lt.identificador_tabela || ' ' || identificador_" + papel + ", ' ' order by lt.identificador_tabela) from linhas_" +
+                (papel == "motorista" ? "motorista" : "cobradores") + " x join linhas_tabelas lt on lt.codigo = x.codigo_linhas_tabelas where lt.identificador_tabela in ('551', '552')");
+            Assert.Equal("551 C4001 552 C4001", tripulacao("cobrador"));
+            Assert.Equal("551 M4001 552 M4001", tripulacao("motorista"));
+        }
+
+        [Fact]
         public void CancelamentoDeSecaoAnulaOsTerminaisDaJanelaECortaAFcv()
         {
             Planejado(Planejar(5031, "23/05/2025", "531", "532"));

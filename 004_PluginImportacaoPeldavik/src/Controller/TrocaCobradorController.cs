@@ -120,21 +120,25 @@ namespace PluginImportacaoPeldavik.Controller
                     catch (Exception error)
                     {
                         Logger.ErrorInner(error);
+                        // A failed record writes nothing: its removals would go without their
+                        // reinsertions.
+                        listaRemovidosCobradores.Clear();
+                        listaNovosCobradores.Clear();
                     }
                     finally
                     {
                         Logger.End();
                     }
 
+                    // Removals and insertions share one transaction, so a failed insert keeps the
+                    // old conductors.
                     m_DAO.IniciarTransacao();
                     foreach (TabelaFisicaLinhasCobradores registroCobrador in listaRemovidosCobradores)
                     {
                         m_DAO.ApagarCobrador(registroCobrador);
                     }
                     listaRemovidosCobradores.Clear();
-                    m_DAO.AplicarTransacao();
 
-                    m_DAO.IniciarTransacao();
                     foreach (TabelaFisicaLinhasCobradores newRegistroCobrador in listaNovosCobradores)
                     {
                         m_DAO.InserirCobrador(newRegistroCobrador);

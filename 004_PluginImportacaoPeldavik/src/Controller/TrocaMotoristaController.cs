@@ -92,8 +92,8 @@ namespace PluginImportacaoPeldavik.Controller
                                     ItemNovo.entrada_prevista = motoristaVelho.entrada_prevista;
                                     ItemNovo.saida_prevista = motoristaVelho.saida_prevista;
                                     motoristaInserir.Add(ItemNovo);
-                                    // Deletes are committed before inserts further down, so the
-                                    // copy never sits next to its original.
+                                    // Deletes and inserts are saved together further down, so a
+                                    // failed insert keeps the original.
                                     motoristaExcluir.Add(motoristaVelho);
                                     continue;
                                 }
@@ -232,8 +232,6 @@ namespace PluginImportacaoPeldavik.Controller
                     // The lists are cleared after each save so that rows are not deleted or
                     // inserted again for the next record.
                     motoristaExcluir.Clear();
-                    m_DAO.AplicarTransacao();
-                    m_DAO.IniciarTransacao();
                     motoristaInserir.ForEach(z => TabelasVerticais.API.Logger.Log(" motoristaInserir -  CODIGO = " + z.codigo + " - CODIGO_LINHAS_TABELAS = " + z.codigo_linhas_tabelas + " - IDENTIFICADOR_MOTORISTA = " + z.identificador_motorista + " - ENTRADA_PREVISTA = " + z.entrada_prevista + " - DESCRICAO_MOTORISTA = " + z.descricao_motorista + " - SAIDA_PREVISTA = " + z.saida_prevista));
                     // Distinct relies on the entity's equality. Copies built separately that hold
                     // the same values are only merged if the entity defines value equality.
