@@ -110,9 +110,10 @@ insert into gruposcontrole_veiculos values (5001,5001,4001,4001);");
         [Fact]
         public void TrocaDeVeiculoCortaAFcvNaTrocaECriaOutraComOVeiculoNovo()
         {
-            Planejado(Planejar(5001, "20/05/2025", "501"));
+            Planejado(Planejar(5001, "20/05/2025", "501", "502"));
 
-            var r = Enviar(5002, Tabela("TROCAVEICULOIMP", Troca, "L4001|501|1|20/05/2025 00:00:00|V5001|20/05/2025 08:40:00|20/05/2025 09:25:00"));
+            var r = Enviar(5002, Tabela("TROCAVEICULOIMP", Troca, "L4001|501|1|20/05/2025 00:00:00|V5001|20/05/2025 08:40:00|20/05/2025 09:25:00",
+                "L4001|502|1|20/05/2025 00:00:00|V5001|20/05/2025 09:50:00|20/05/2025 10:50:00"));
 
             Assert.True(r.Sucesso, r.MensagemErro);
             // The trip ends at the change, its stops from there void; the new trip (troca T) takes
@@ -120,6 +121,8 @@ insert into gruposcontrole_veiculos values (5001,5001,4001,4001);");
             Assert.Equal("08:00-08:40 FF V4001 08:00FF 08:40FT 09:20TT; 08:40-09:20 TF V5001 08:40TF 09:20FF", Fcvs("501"));
             Assert.Equal("M4001 C4001", Valor("select (select identificador_motorista from linhas_motorista m where m.codigo_linhas_tabelas = lt.codigo) || ' ' ||" +
                 " (select identificador_cobrador from linhas_cobradores c where c.codigo_linhas_tabelas = lt.codigo) from linhas_tabelas lt where lt.identificador_tabela = '501' and lt.troca = 'T'"));
+            // A trip that starts inside the window keeps only the part after it.
+            Assert.Equal("10:50-11:25 FF V4001 10:00FT 10:40TF 11:20FF; 10:00-10:40 TF V5001 10:00FF 10:40FT", Fcvs("502"));
         }
 
         [Fact]
@@ -151,11 +154,10 @@ insert into gruposcontrole_veiculos values (5001,5001,4001,4001);");
                 BancoTeste.Definir("AceitarTrocasRetroativas", null);
             }
 
-            // An unknown vehicle: the trip is cut and suppressed in the window (written before the
-            // check), no new trip.
+            // An unknown vehicle: refused before anything is written.
             Assert.True(Enviar(5014, Tabela("TROCAVEICULOIMP", Troca, "L4001|511|1|21/05/2025 00:00:00|V5999|21/05/2025 08:40:00|21/05/2025 09:25:00")).Sucesso);
             Assert.Contains("O veículo V5999 não existe.", m_Log.Texto);
-            Assert.Equal("08:00-08:40 FF V4001 08:00FF 08:40FT 09:20TT", Fcvs("511"));
+            Assert.Equal(planejada, Fcvs("511"));
         }
 
         [Fact]

@@ -257,9 +257,9 @@ namespace PluginImportacaoPeldavik.Controller
                     }
 
                     // Case analysis of each current trip against the swap window [inicio,
-                    // termino]: starting exactly at inicio and ending after termino, the trip
+                    // termino]: starting inside the window and ending after termino, the trip
                     // keeps only the part after the window.
-                    if (fcvAtual.data_hora_inicio.Value == inicio && fcvAtual.data_hora_fim_previsto.Value > termino)
+                    if (fcvAtual.data_hora_inicio.Value.Between(inicio, termino) && fcvAtual.data_hora_fim_previsto.Value > termino)
                     {
                         Logger.Debug("Alterando a hora de início para " + termino.ToString());
                         fcvAtual.data_hora_inicio = termino;
@@ -372,6 +372,9 @@ namespace PluginImportacaoPeldavik.Controller
                 ManipulaAlarmesController.ValidarAlarmes(m_DAO, linha.Codigo, listaCodigos, linha.SuprimirPrimeiro, linha.SuprimirUltimo, ref listaAlarmes, ref listaInfoDinamicas);                
             }
 
+            // An unknown vehicle stops the record before anything is written.
+            Logger.Assert(veiculo != null, "O veículo " + registro.ValoresNome["CODIGOVEICULO"] + " não existe.");
+
             // All inserts, updates and deletes for this record are done in one transaction, trips
             // before their terminals, vehicles and crew, then operations.
             m_DAO.IniciarTransacao();
@@ -423,9 +426,8 @@ namespace PluginImportacaoPeldavik.Controller
 
             m_DAO.AplicarTransacao();
 
-            // These checks run after the commit, so a missing vehicle or trip is reported without
-            // undoing what was written.
-            Logger.Assert(veiculo != null, "O veículo " + registro.ValoresNome["CODIGOVEICULO"] + " não existe.");
+            // This check runs after the commit, so a missing trip is reported without undoing what
+            // was written.
             Logger.Assert(fcvsAtuais != null && fcvsAtuais.Count > 0, "Sem FCV atual.");
         }
 
