@@ -194,5 +194,33 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
                 BancoTeste.Definir("IntegrarVeiculosSemCadastroFCVSemVeiculos", null);
             }
         }
+
+        [Fact]
+        public void FalhaAoGravarUmaFcvNaoPerdeAsOutrasEFalhaDoLoteVaiNaMensagem()
+        {
+            var viagem = "13/03/2025 08:00:00|13/03/2025 08:05:00";
+            // F4031's driver name does not fit its column: F4031 is rolled back, F4032 is kept.
+            var r = Enviar(4031,
+                Tabela(Linhas, CamposLinhas, "F4031|L4001|031|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001", "F4032|L4001|032|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                Tabela(Terminais, CamposTerminais, "F4031|T4001|" + viagem, "F4031|T4002|" + viagem, "F4032|T4001|" + viagem, "F4032|T4002|" + viagem),
+                Tabela(Motoristas, "CODIGOLINHA|CODIGOMOTORISTA|APELIDOMOTORISTA|ENTRADAPREVISTA|SAIDAPREVISTA",
+                    "F4031|M4001|" + new string('A', 201) + "|13/03/2025 07:50:00|13/03/2025 09:00:00"));
+            Assert.True(r.Sucesso, r.MensagemErro);
+            Assert.Equal("0", Convert.ToString(BancoTeste.Valor("select count(*) from linhas_terminais t join linhas_tabelas lt on lt.codigo = t.codigo_linhas_tabelas where lt.identificador_integra_cliente = 'F4031'")));
+            Assert.Equal("032", Fcv("F4032", "identificador_tabela"));
+
+            // A conductors table that does not exist stops the job: the reply says so.
+            BancoTeste.Definir("CodigoTabelaCobradoresLote", "4099");
+            try
+            {
+                r = Enviar(4032, Tabela(Linhas, CamposLinhas, "F4033|L4001|033|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                    Tabela(Terminais, CamposTerminais, "F4033|T4001|" + viagem, "F4033|T4002|" + viagem));
+                Assert.Contains("Erro ao processar lote", r.MensagemErro ?? "");
+            }
+            finally
+            {
+                BancoTeste.Definir("CodigoTabelaCobradoresLote", "4004");
+            }
+        }
     }
 }

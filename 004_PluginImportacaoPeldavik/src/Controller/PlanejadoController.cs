@@ -14,8 +14,8 @@ namespace PluginImportacaoPeldavik.Controller
     class PlanejadoController
     {
         /// <summary>
-        /// Runs the import stages in a fixed order and always returns true, even when a stage
-        /// throws: the exception is only logged and mensagem stays null.
+        /// Runs the import stages in a fixed order. When a stage throws, the exception is logged
+        /// and the method returns false with the error in mensagem.
         /// </summary>
         public bool ProcessarLote(LoteEntity lote, out String mensagem, String json)
         {
@@ -62,7 +62,9 @@ namespace PluginImportacaoPeldavik.Controller
             }
             catch (Exception ex)
             {
+                mensagem = "Erro ao processar lote: " + Logger.ErrorMessage(ex);
                 Logger.ErrorInner(ex);
+                return false;
             }
             finally
             {
@@ -663,13 +665,15 @@ namespace PluginImportacaoPeldavik.Controller
                 {
                     try
                     {
-                        // A failure on one line is logged and the loop goes on with the next line.
-                        // Lines already committed stay.
+                        // A failure on one line is logged, its rows are rolled back and the loop
+                        // goes on with the next line. Lines already committed stay.
                         InserirLinha(linha, dao);
                     }
                     catch (Exception ex)
                     {
                         Logger.Error($"Erro ao inserir planejamento:{ex.Message} \r\n {ex.StackTrace} \r\n {ex.InnerException}");
+                        dao.CancelarTransacao();
+                        dao.IniciarTransacao();
                     }
                 }
             }
