@@ -587,7 +587,7 @@ namespace PluginImportacaoPeldavik.Controller
                         var LinhasTabelasJornadas = new LinhasTabelasJornadas
                         {
                             Codigo_Grupo = TableJornada.codigo_grupo.GetValueOrDefault(),
-                            Codigo_Linha = planejamento.Linhas[planejamento.Linhas.FindIndex(x => x.Identificador.Equals(entidade.Indice.Replace("$", " - ")))].Codigo,
+                            Codigo_Linha = planejamento.Linhas.Where(x => x.Identificador.Equals(entidade.Indice.Replace("$", " - "))).Select(x => x.Codigo).FirstOrDefault(),
                             Apagado = 'F',
                             Domingo = 'T',
                             Feriados = 'F',
