@@ -302,7 +302,7 @@ namespace PluginImportacaoPeldavik.Controller
                                         int distliquida = 0;
                                         // Only the itinerary of the first matching route is used,
                                         // and only if that route matched. Any later matching
-                                        // routes are ignored.
+                                        // routes, in this array or the next ones, are ignored.
                                         List<Itinerario> planitinerario = planitinerarios[0].ToList();
                                         List<TabelaFisicaEnlacesItinerarios> itinerarios = new List<TabelaFisicaEnlacesItinerarios>();
                                         Logger.Start(this, "InserirItinerario: Pontos:" + planitinerario.Count.ToString());
@@ -364,6 +364,7 @@ namespace PluginImportacaoPeldavik.Controller
                                         Logger.Log($"Distancia Enlace: {insert.distanciatotal}");
                                         dao.InserirEnlace(insert);
                                         Logger.End();
+                                        break;
                                     }
                                 }
                             }
