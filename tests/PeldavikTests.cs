@@ -31,7 +31,7 @@ namespace Importador.Tests
         /// - batch tables 4001 lines (CODIGO, CODIGOLINHA, CODIGOTABELA, CODIGOJORNADA, DATAEXECUCAO,
         ///   DESCRICAO, TIPOVEICULO, VIAGENS, CODIGOVEICULO; the script row is on it), 4002 stops
         ///   (CODIGOLINHAS = the line record's CODIGO, CODIGOTERMINAL, HORAPREVISTACHEGADA,
-        ///   HORAPREVISTASAIDA), 4003 drivers and 4004 conductors (CODIGOLINHA = the line record's CODIGO);
+        ///   HORAPREVISTASAIDA, ITINERARIO), 4003 drivers and 4004 conductors (CODIGOLINHA = the line record's CODIGO);
         /// - system tables 4005 terminals (CODIGO, DESCRICAO; each terminal with a shape), 4006 lines
         ///   (CODIGO, DESCRICAO), 4007 tables of a line (CODIGO, CODIGOLINHA), 4008 physical blacklist
         ///   (CODIGOLINHA, CODIGOTABELA, CODIGOJORNADA);
@@ -69,6 +69,7 @@ insert into tab_vert_campos (codigo,codigo_tabela,descricao,codigo_campo_tipo,ob
  (4019,4001,'CODIGOVEICULO',8,'F','F','T','F','F'),
  (4021,4002,'CODIGOLINHAS',8,'T','F','T','F','F'),(4022,4002,'CODIGOTERMINAL',8,'T','F','T','F','F'),
  (4023,4002,'HORAPREVISTACHEGADA',5,'T','F','T','F','F'),(4024,4002,'HORAPREVISTASAIDA',5,'T','F','T','F','F'),
+ (4025,4002,'ITINERARIO',8,'F','F','T','F','F'),
  (4031,4003,'CODIGOLINHA',8,'T','F','T','F','F'),(4032,4003,'CODIGOMOTORISTA',8,'T','F','T','F','F'),
  (4033,4003,'APELIDOMOTORISTA',8,'F','F','T','F','F'),(4034,4003,'ENTRADAPREVISTA',5,'T','F','T','F','F'),
  (4035,4003,'SAIDAPREVISTA',5,'T','F','T','F','F'),
@@ -221,6 +222,20 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             {
                 BancoTeste.Definir("CodigoTabelaCobradoresLote", "4004");
             }
+        }
+
+        [Fact]
+        public void EnlaceComItinerarioEhCriadoUmaVezNoLote()
+        {
+            // T4001>T4002 twice on itinerary I1: one link each way.
+            var r = Enviar(4041,
+                Tabela(Linhas, CamposLinhas, "F4041|L4001|041|1|14/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                Tabela(Terminais, CamposTerminais + "|ITINERARIO",
+                    "F4041|T4001|14/03/2025 08:00:00|14/03/2025 08:05:00|I1", "F4041|T4002|14/03/2025 08:40:00|14/03/2025 08:45:00|I1",
+                    "F4041|T4001|14/03/2025 09:20:00|14/03/2025 09:25:00|I1", "F4041|T4002|14/03/2025 10:00:00|14/03/2025 10:05:00|I1"));
+
+            Assert.True(r.Sucesso, r.MensagemErro);
+            Assert.Equal("2", Convert.ToString(BancoTeste.Valor("select count(*) from linhas_enlaces e join linhas l on l.codigo = e.codigolinha where l.identificador = 'L4001 - 041'")));
         }
     }
 }

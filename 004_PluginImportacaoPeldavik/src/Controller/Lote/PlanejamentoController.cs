@@ -380,6 +380,7 @@ namespace PluginImportacaoPeldavik.Controller.Lote
                 // segment description takes its place. IdentificarEnlace uses the same rule to
                 // decide whether to match on the identifier.
                 string identificador = (("0".Equals(inicial.identificador_itinerario) || string.IsNullOrEmpty(inicial.identificador_itinerario)) ? descricao : inicial.identificador_itinerario);
+                enlace.identificador = identificador;
 
                 pendencias.Enlaces.Add(new EnlacePendenteEntity
                 {
