@@ -537,8 +537,8 @@ namespace PluginImportacaoPeldavik.Controller.Lote
             // This is the spherical law of cosines on a sphere of radius 6371 km, with the result
             // in metres. For two points 0.01 degrees of latitude apart on the same meridian it
             // gives about 1112 m. When both points are equal, rounding can push the cosine
-            // argument just above 1, and Math.Acos then returns NaN.
-            return Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon2 - lon1)) * 6371 * 1000;
+            // argument just above 1, so it is capped at 1 and the distance is 0.
+            return Math.Acos(Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon2 - lon1))) * 6371 * 1000;
         }
 
         private double Distancia(int grupoInicial, int grupoFinal)
@@ -554,8 +554,7 @@ namespace PluginImportacaoPeldavik.Controller.Lote
             TabelaFisicaCoordenadaForma inicial = CarregarCoordenadaForma(grupoInicial),
                                  final = CarregarCoordenadaForma(grupoFinal);
 
-            // The distance is rounded to whole metres. A NaN from Distancia casts to an
-            // unspecified int value, so equal points are not guaranteed to give zero.
+            // The distance is rounded to whole metres.
             return (int)Math.Round(Distancia(inicial, final));
         }
 
