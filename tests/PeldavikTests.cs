@@ -237,5 +237,28 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             Assert.True(r.Sucesso, r.MensagemErro);
             Assert.Equal("2", Convert.ToString(BancoTeste.Valor("select count(*) from linhas_enlaces e join linhas l on l.codigo = e.codigolinha where l.identificador = 'L4001 - 041'")));
         }
+
+        [Fact]
+        public void AjustarChavesCompletaATabelaAtePadTabelasEFusoSemFormaNaoParaOLote()
+        {
+            BancoTeste.Definir("AjustarChaves", "true");
+            BancoTeste.Definir("PadTabelas", "4");
+            // A time zone whose shape is gone.
+            BancoTeste.Executar("insert into fusos_horarios (descricao,valor,datahora_ini,datahora_fim,codigoempresa,codigoforma,apagado) values ('SEM FORMA',-3,'0001-01-01','0001-01-01',2,4999999,'F')");
+            try
+            {
+                var r = Enviar(4051, Tabela(Linhas, CamposLinhas, "F4051|L4001|51|1|15/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                    Tabela(Terminais, CamposTerminais, "F4051|T4001|15/03/2025 08:00:00|15/03/2025 08:05:00", "F4051|T4002|15/03/2025 08:40:00|15/03/2025 08:45:00"));
+
+                Assert.True(r.Sucesso, r.MensagemErro);
+                Assert.Equal("L4001 0051", Fcv("F4051", "identificador_linha || ' ' || identificador_tabela"));
+            }
+            finally
+            {
+                BancoTeste.Definir("AjustarChaves", null);
+                BancoTeste.Definir("PadTabelas", null);
+                BancoTeste.Executar("delete from fusos_horarios where descricao = 'SEM FORMA'");
+            }
+        }
     }
 }

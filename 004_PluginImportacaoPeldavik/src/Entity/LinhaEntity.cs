@@ -140,8 +140,8 @@ namespace PluginImportacaoPeldavik.Entity
                 // with a pad of 3, table "7" becomes "007".
                 if (Config.Configuracao.ImportacaoController.AjustarChaves)
                 {
-                    dados["CODIGOLINHA"] = (dados["CODIGOLINHA"]).PadLeft(Config.Configuracao.PadTabelas, '0');
-                    dados["CODIGOTABELA"] = (dados["CODIGOTABELA"]).PadLeft(3, '0');
+                    dados["CODIGOLINHA"] = (dados["CODIGOLINHA"]).PadLeft(3, '0');
+                    dados["CODIGOTABELA"] = (dados["CODIGOTABELA"]).PadLeft(Config.Configuracao.PadTabelas, '0');
                 }
                 dados["CHAVELINHA"] = dados["CODIGOLINHA"];
                 if (Config.Configuracao.ImportacaoController.UsarJornadaComoTabela)

@@ -767,6 +767,8 @@ namespace PluginImportacaoPeldavik.Model
                     // A time zone whose shape is deleted or missing gets a null forma.
                     x.forma = formasOficial.Where(b => b.codigo == x.codigoforma).FirstOrDefault();
                 });
+                // Such a time zone can contain no point, so it is left out.
+                fusos.RemoveAll(x => x.forma == null);
             }
             //Preenche informações da forma.
             fusos.ForEach(x =>
