@@ -346,8 +346,9 @@ namespace PluginImportacaoPeldavik.Model
                                                                                        execucao = DateTime.Parse(registro.ValoresNome["DATAEXECUCAO"]).Date
                                                                                    });
             // When the GMT query gives no arrival time, or gives DateTime.MinValue, the query
-            // without time zone is used instead. Its result is returned as it comes.
-            if (!horario.hora_prevista_chegada_gmt.HasValue || horario.hora_prevista_chegada_gmt == DateTime.MinValue)
+            // without time zone is used instead. Its result is returned as it comes. With no
+            // schedule row at all, null is returned.
+            if (horario != null && (!horario.hora_prevista_chegada_gmt.HasValue || horario.hora_prevista_chegada_gmt == DateTime.MinValue))
             {
                 horario = SelectSqlUniqueResult<TabelaFisicaHorariosLinha>(Sql_Fb_Pg_PluginPeldavik.TabelaFisicaHorariosLinha.SqlNoGmt,
                                                                                    new
