@@ -49,7 +49,7 @@ namespace PluginImportacaoPeldavik.Model {
                             tvr.apagado
                      from tab_vert_repositorio tvr
                     where tvr.codigo_tabela= :codigo_tabela
-                      and tvr.apagado = 'f'
+                      and tvr.apagado = 'F'
                     order by tvr.codigo_grupo, tvr.codigo            
                     ";
 
