@@ -55,14 +55,15 @@ namespace PluginImportacaoPeldavik.Entity
 
         /// <summary>
         /// Emits one row for the key, then one for each value, in that order. A null Chave, as left
-        /// by the jornada constructor, fails when its fields are read.
+        /// by the jornada constructor, emits no row.
         /// </summary>
         internal List<TabelaVerticalRegistrosTabela> ConverterParaRegistros()
         {
             var registros = new List<TabelaVerticalRegistrosTabela>();
             // The extra slot leaves room for the key, which goes in ahead of the values.
             var valores = new List<RepositorioValorEntity>(Valores.Count + 1);
-            valores.Add(Chave);
+            if (Chave != null)
+                valores.Add(Chave);
             valores.AddRange(Valores);
             foreach (var valor in valores)
             {
