@@ -17,13 +17,13 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
             xCnt = 0;
             i = Separador.Length;
 
-            while (xStr.IndexOf(Separador) != 0)
+            while (xStr.IndexOf(Separador) >= 0)
             {
-                Result = xStr.Substring(xStr.IndexOf(Separador) - 1, 1);
+                Result = xStr.Substring(0, xStr.IndexOf(Separador));
 
                 if (Parte == xCnt)
                     return Result;
-                xStr = xStr.Substring(xStr.Length, xStr.IndexOf(Separador) + i);
+                xStr = xStr.Substring(xStr.IndexOf(Separador) + i);
                 xCnt++;
             }
             Result = xStr;
@@ -34,8 +34,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public static string GLatLngToString(GLatLng Pt)
         {
-            string Result = Convert.ToDouble(Pt.Lat).ToString("0.000000") + ","
-                         + Convert.ToDouble(Pt.Lng).ToString("0.000000");
+            string Result = Convert.ToDouble(Pt.Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+                         + Convert.ToDouble(Pt.Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo);
 
             return Result;
         }
@@ -49,8 +49,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public static string GLatLngToJSON(double Lat, double Lng)
         {
-            string Result = "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000") + ","
-                         + Convert.ToDouble(Lng).ToString("0.000000") + ")";
+            string Result = "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+                         + Convert.ToDouble(Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ")";
             return Result;
         }
 
@@ -104,7 +104,7 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
                 c = -1 * c;
             }
 
-            zz = c / Math.Pow(b * b + 1, 2);
+            zz = c / Math.Sqrt(b * b + 1);
             Dist = (zz / 180) * Math.PI * 6371;
             return Dist;
         }
