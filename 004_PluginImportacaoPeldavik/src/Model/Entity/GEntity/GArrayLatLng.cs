@@ -23,11 +23,12 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         }
 
         /// <summary>
-        /// Leaves fLista and fBounds null, so Add on an instance built this way throws.
+        /// Leaves fLista null, so Add on an instance built this way throws until Lista is set.
         /// </summary>
         public GArrayLatLng()
             : base()
         {
+            fBounds = new GBounds();
         }
 
         /// <summary>

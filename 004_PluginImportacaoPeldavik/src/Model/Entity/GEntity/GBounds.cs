@@ -50,9 +50,9 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public void Extend(GLatLng Point)
         {
-            // A box counts as unset while both corner latitudes are zero, so a point on the
-            // equator can reset it.
-            if (fNorthEast.Lat == 0 && fSouthWest.Lat == 0)
+            // A box counts as unset while both corners are unset (IsEmpty), so a point on the
+            // equator does not reset it.
+            if (IsEmpty())
             {
                 // Both corners take the same Point value; if GLatLng is a class, later edits to
                 // one corner also move the other and the caller's point.
