@@ -132,7 +132,8 @@ namespace PluginImportacaoPeldavik.Controller.Lote
                 veic.codigo_veiculo = veiculoSistema != null ? veiculoSistema.codigo : 0;
                 linha.Veiculo = veic;
                 linha.VeiculoSistema = veiculoSistema;
-                Logger.Log((linha.Registro.ValoresNome["CODIGOVEICULO"] != "") ? "Planejamento: " + linha.ToLogString() + "| Veículo " + linha.Registro.ValoresNome["CODIGOVEICULO"] + " não está cadastrado." : "Planejamento: Não informou veículo para FCV " + linha.ToLogString());
+                if (veiculoSistema == null)
+                    Logger.Log((linha.Registro.ValoresNome["CODIGOVEICULO"] != "") ? "Planejamento: " + linha.ToLogString() + "| Veículo " + linha.Registro.ValoresNome["CODIGOVEICULO"] + " não está cadastrado." : "Planejamento: Não informou veículo para FCV " + linha.ToLogString());
             }
             else
             {
