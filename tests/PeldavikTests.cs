@@ -31,7 +31,7 @@ namespace Importador.Tests
         /// - batch tables 4001 lines (CODIGO, CODIGOLINHA, CODIGOTABELA, CODIGOJORNADA, DATAEXECUCAO,
         ///   DESCRICAO, TIPOVEICULO, VIAGENS, CODIGOVEICULO; the script row is on it), 4002 stops
         ///   (CODIGOLINHAS = the line record's CODIGO, CODIGOTERMINAL, HORAPREVISTACHEGADA,
-        ///   HORAPREVISTASAIDA), 4003 drivers and 4004 conductors (CODIGOLINHA = the line record's CODIGO);
+        ///   HORAPREVISTASAIDA, ITINERARIO), 4003 drivers and 4004 conductors (CODIGOLINHA = the line record's CODIGO);
         /// - system tables 4005 terminals (CODIGO, DESCRICAO; each terminal with a shape), 4006 lines
         ///   (CODIGO, DESCRICAO), 4007 tables of a line (CODIGO, CODIGOLINHA), 4008 physical blacklist
         ///   (CODIGOLINHA, CODIGOTABELA, CODIGOJORNADA);
@@ -69,6 +69,7 @@ insert into tab_vert_campos (codigo,codigo_tabela,descricao,codigo_campo_tipo,ob
  (4019,4001,'CODIGOVEICULO',8,'F','F','T','F','F'),
  (4021,4002,'CODIGOLINHAS',8,'T','F','T','F','F'),(4022,4002,'CODIGOTERMINAL',8,'T','F','T','F','F'),
  (4023,4002,'HORAPREVISTACHEGADA',5,'T','F','T','F','F'),(4024,4002,'HORAPREVISTASAIDA',5,'T','F','T','F','F'),
+ (4025,4002,'ITINERARIO',8,'F','F','T','F','F'),
  (4031,4003,'CODIGOLINHA',8,'T','F','T','F','F'),(4032,4003,'CODIGOMOTORISTA',8,'T','F','T','F','F'),
  (4033,4003,'APELIDOMOTORISTA',8,'F','F','T','F','F'),(4034,4003,'ENTRADAPREVISTA',5,'T','F','T','F','F'),
  (4035,4003,'SAIDAPREVISTA',5,'T','F','T','F','F'),
@@ -192,6 +193,71 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             {
                 BancoTeste.Definir("SetarVeiculoTrocaFcvPlanejamento", null);
                 BancoTeste.Definir("IntegrarVeiculosSemCadastroFCVSemVeiculos", null);
+            }
+        }
+
+        [Fact]
+        public void FalhaAoGravarUmaFcvNaoPerdeAsOutrasEFalhaDoLoteVaiNaMensagem()
+        {
+            var viagem = "13/03/2025 08:00:00|13/03/2025 08:05:00";
+            // F4031's driver name does not fit its column: F4031 is rolled back, F4032 is kept.
+            var r = Enviar(4031,
+                Tabela(Linhas, CamposLinhas, "F4031|L4001|031|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001", "F4032|L4001|032|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                Tabela(Terminais, CamposTerminais, "F4031|T4001|" + viagem, "F4031|T4002|" + viagem, "F4032|T4001|" + viagem, "F4032|T4002|" + viagem),
+                Tabela(Motoristas, "CODIGOLINHA|CODIGOMOTORISTA|APELIDOMOTORISTA|ENTRADAPREVISTA|SAIDAPREVISTA",
+                    "F4031|M4001|" + new string('A', 201) + "|13/03/2025 07:50:00|13/03/2025 09:00:00"));
+            Assert.True(r.Sucesso, r.MensagemErro);
+            Assert.Equal("0", Convert.ToString(BancoTeste.Valor("select count(*) from linhas_terminais t join linhas_tabelas lt on lt.codigo = t.codigo_linhas_tabelas where lt.identificador_integra_cliente = 'F4031'")));
+            Assert.Equal("032", Fcv("F4032", "identificador_tabela"));
+
+            // A conductors table that does not exist stops the job: the reply says so.
+            BancoTeste.Definir("CodigoTabelaCobradoresLote", "4099");
+            try
+            {
+                r = Enviar(4032, Tabela(Linhas, CamposLinhas, "F4033|L4001|033|1|13/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                    Tabela(Terminais, CamposTerminais, "F4033|T4001|" + viagem, "F4033|T4002|" + viagem));
+                Assert.Contains("Erro ao processar lote", r.MensagemErro ?? "");
+            }
+            finally
+            {
+                BancoTeste.Definir("CodigoTabelaCobradoresLote", "4004");
+            }
+        }
+
+        [Fact]
+        public void EnlaceComItinerarioEhCriadoUmaVezNoLote()
+        {
+            // T4001>T4002 twice on itinerary I1: one link each way.
+            var r = Enviar(4041,
+                Tabela(Linhas, CamposLinhas, "F4041|L4001|041|1|14/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                Tabela(Terminais, CamposTerminais + "|ITINERARIO",
+                    "F4041|T4001|14/03/2025 08:00:00|14/03/2025 08:05:00|I1", "F4041|T4002|14/03/2025 08:40:00|14/03/2025 08:45:00|I1",
+                    "F4041|T4001|14/03/2025 09:20:00|14/03/2025 09:25:00|I1", "F4041|T4002|14/03/2025 10:00:00|14/03/2025 10:05:00|I1"));
+
+            Assert.True(r.Sucesso, r.MensagemErro);
+            Assert.Equal("2", Convert.ToString(BancoTeste.Valor("select count(*) from linhas_enlaces e join linhas l on l.codigo = e.codigolinha where l.identificador = 'L4001 - 041'")));
+        }
+
+        [Fact]
+        public void AjustarChavesCompletaATabelaAtePadTabelasEFusoSemFormaNaoParaOLote()
+        {
+            BancoTeste.Definir("AjustarChaves", "true");
+            BancoTeste.Definir("PadTabelas", "4");
+            // A time zone whose shape is gone.
+            BancoTeste.Executar("insert into fusos_horarios (descricao,valor,datahora_ini,datahora_fim,codigoempresa,codigoforma,apagado) values ('SEM FORMA',-3,'0001-01-01','0001-01-01',2,4999999,'F')");
+            try
+            {
+                var r = Enviar(4051, Tabela(Linhas, CamposLinhas, "F4051|L4001|51|1|15/03/2025 00:00:00|Linha 4001|ONIBUS|1|V4001"),
+                    Tabela(Terminais, CamposTerminais, "F4051|T4001|15/03/2025 08:00:00|15/03/2025 08:05:00", "F4051|T4002|15/03/2025 08:40:00|15/03/2025 08:45:00"));
+
+                Assert.True(r.Sucesso, r.MensagemErro);
+                Assert.Equal("L4001 0051", Fcv("F4051", "identificador_linha || ' ' || identificador_tabela"));
+            }
+            finally
+            {
+                BancoTeste.Definir("AjustarChaves", null);
+                BancoTeste.Definir("PadTabelas", null);
+                BancoTeste.Executar("delete from fusos_horarios where descricao = 'SEM FORMA'");
             }
         }
     }

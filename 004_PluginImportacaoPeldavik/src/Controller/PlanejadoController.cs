@@ -14,8 +14,8 @@ namespace PluginImportacaoPeldavik.Controller
     class PlanejadoController
     {
         /// <summary>
-        /// Runs the import stages in a fixed order and always returns true, even when a stage
-        /// throws: the exception is only logged and mensagem stays null.
+        /// Runs the import stages in a fixed order. When a stage throws, the exception is logged
+        /// and the method returns false with the error in mensagem.
         /// </summary>
         public bool ProcessarLote(LoteEntity lote, out String mensagem, String json)
         {
@@ -62,7 +62,9 @@ namespace PluginImportacaoPeldavik.Controller
             }
             catch (Exception ex)
             {
+                mensagem = "Erro ao processar lote: " + Logger.ErrorMessage(ex);
                 Logger.ErrorInner(ex);
+                return false;
             }
             finally
             {
@@ -300,7 +302,7 @@ namespace PluginImportacaoPeldavik.Controller
                                         int distliquida = 0;
                                         // Only the itinerary of the first matching route is used,
                                         // and only if that route matched. Any later matching
-                                        // routes are ignored.
+                                        // routes, in this array or the next ones, are ignored.
                                         List<Itinerario> planitinerario = planitinerarios[0].ToList();
                                         List<TabelaFisicaEnlacesItinerarios> itinerarios = new List<TabelaFisicaEnlacesItinerarios>();
                                         Logger.Start(this, "InserirItinerario: Pontos:" + planitinerario.Count.ToString());
@@ -362,6 +364,7 @@ namespace PluginImportacaoPeldavik.Controller
                                         Logger.Log($"Distancia Enlace: {insert.distanciatotal}");
                                         dao.InserirEnlace(insert);
                                         Logger.End();
+                                        break;
                                     }
                                 }
                             }
@@ -585,7 +588,7 @@ namespace PluginImportacaoPeldavik.Controller
                         var LinhasTabelasJornadas = new LinhasTabelasJornadas
                         {
                             Codigo_Grupo = TableJornada.codigo_grupo.GetValueOrDefault(),
-                            Codigo_Linha = planejamento.Linhas[planejamento.Linhas.FindIndex(x => x.Identificador.Equals(entidade.Indice.Replace("$", " - ")))].Codigo,
+                            Codigo_Linha = planejamento.Linhas.Where(x => x.Identificador.Equals(entidade.Indice.Replace("$", " - "))).Select(x => x.Codigo).FirstOrDefault(),
                             Apagado = 'F',
                             Domingo = 'T',
                             Feriados = 'F',
@@ -663,13 +666,15 @@ namespace PluginImportacaoPeldavik.Controller
                 {
                     try
                     {
-                        // A failure on one line is logged and the loop goes on with the next line.
-                        // Lines already committed stay.
+                        // A failure on one line is logged, its rows are rolled back and the loop
+                        // goes on with the next line. Lines already committed stay.
                         InserirLinha(linha, dao);
                     }
                     catch (Exception ex)
                     {
                         Logger.Error($"Erro ao inserir planejamento:{ex.Message} \r\n {ex.StackTrace} \r\n {ex.InnerException}");
+                        dao.CancelarTransacao();
+                        dao.IniciarTransacao();
                     }
                 }
             }

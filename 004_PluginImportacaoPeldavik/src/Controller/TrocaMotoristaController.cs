@@ -92,8 +92,8 @@ namespace PluginImportacaoPeldavik.Controller
                                     ItemNovo.entrada_prevista = motoristaVelho.entrada_prevista;
                                     ItemNovo.saida_prevista = motoristaVelho.saida_prevista;
                                     motoristaInserir.Add(ItemNovo);
-                                    // Deletes are committed before inserts further down, so the
-                                    // copy never sits next to its original.
+                                    // Deletes and inserts are saved together further down, so a
+                                    // failed insert keeps the original.
                                     motoristaExcluir.Add(motoristaVelho);
                                     continue;
                                 }
@@ -140,9 +140,9 @@ namespace PluginImportacaoPeldavik.Controller
                             if (ListaTerm != null)
                             {
                                 // The first terminal is taken from the list as it is returned,
-                                // before the sort below. Its code is excluded from the handover
-                                // logic further down.
-                                primeiroTerminal = (int)ListaTerm.Select((x) => x.codigo).First();
+                                // before the sort below (0 when the trip has none). Its code is
+                                // excluded from the handover logic further down.
+                                primeiroTerminal = (int)ListaTerm.Select((x) => x.codigo).FirstOrDefault();
                             }
                             ListaTerm = ListaTerm.OrderBy((x) => x.hora_prevista_chegada).ToList();
                             // A terminal is in range only if its arrival is at or after the new
@@ -232,8 +232,6 @@ namespace PluginImportacaoPeldavik.Controller
                     // The lists are cleared after each save so that rows are not deleted or
                     // inserted again for the next record.
                     motoristaExcluir.Clear();
-                    m_DAO.AplicarTransacao();
-                    m_DAO.IniciarTransacao();
                     motoristaInserir.ForEach(z => TabelasVerticais.API.Logger.Log(" motoristaInserir -  CODIGO = " + z.codigo + " - CODIGO_LINHAS_TABELAS = " + z.codigo_linhas_tabelas + " - IDENTIFICADOR_MOTORISTA = " + z.identificador_motorista + " - ENTRADA_PREVISTA = " + z.entrada_prevista + " - DESCRICAO_MOTORISTA = " + z.descricao_motorista + " - SAIDA_PREVISTA = " + z.saida_prevista));
                     // Distinct relies on the entity's equality. Copies built separately that hold
                     // the same values are only merged if the entity defines value equality.
