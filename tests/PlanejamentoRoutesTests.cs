@@ -35,7 +35,7 @@ namespace Importador.Tests
  {""Codigo"":7002,""Linha"":""200"",""Tabela"":""02"",""Jornada"":""1"",""Descricao"":""Linha 200 Bairro-Estacao"",""DataExecucao"":""2026-03-10T00:00:00"",""Terminais"":[
   {""Codigo"":502,""CodigoTerminal"":502,""codigoIntegracao"":""C502"",""codigoIntegracaoProximoTerminal"":""C503"",""CodigoProximoTerminal"":503,""SequenciaTerminal"":1,""Descricao"":""Terminal Bairro"",
    ""HoraPrevistaChegada"":""2026-03-01T06:00:00"",""HoraPrevistaSaida"":""2026-03-01T06:05:00"",""Latitude"":""-23.6012"",""Longitude"":""-46.6801"",""Raio"":50,
-   ""Itinerario"":[{""Latitude"":-23.6012,""Longitude"":-46.6801,""Sequencia"":1},{""Latitude"":-23.6203,""Longitude"":-46.6999,""Sequencia"":2}]},
+   ""Itinerario"":[{""Latitude"":-23.6012,""Longitude"":-46.6801,""Sequencia"":1},{""Latitude"":-8.0612345,""Longitude"":-34.91,""Sequencia"":2}]},
   {""Codigo"":503,""CodigoTerminal"":503,""codigoIntegracao"":""C503"",""SequenciaTerminal"":2,""Descricao"":""Estacao Norte"",
    ""HoraPrevistaChegada"":""2026-03-01T06:50:00"",""HoraPrevistaSaida"":""2026-03-01T06:55:00"",""Latitude"":""-23.6203"",""Longitude"":""-46.6999"",""Raio"":20,""Itinerario"":[]}]},
  {""Codigo"":7003,""Linha"":""300"",""Tabela"":""03"",""Jornada"":""1"",""Descricao"":""Linha 300 sem paradas"",""DataExecucao"":""2026-03-10T00:00:00"",""Terminais"":null},
@@ -223,9 +223,10 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             Assert.Equal("501|Terminal Centro|", Terminal("501"));
             Assert.Equal("502|Terminal Bairro|50:" + Grupo("502"), Terminal("502"));
             Assert.Equal("503|Estacao Norte|30:" + Grupo("503"), Terminal("503"));
-            // 004: each trip's link between the terminals' groups, with the plan's itinerary in order.
+            // 004: each trip's link between the terminals' groups, with the plan's itinerary in order,
+            // in millionths of a degree whatever the digits of the degrees.
             Assert.Equal($"{Grupo("501")}>{Grupo("502")}:-23550500 -46633300,-23560100 -46640200", Enlace("T1"));
-            Assert.Equal($"{Grupo("502")}>{Grupo("503")}:-23601200 -46680100,-23620300 -46699900", Enlace("T2"));
+            Assert.Equal($"{Grupo("502")}>{Grupo("503")}:-23601200 -46680100,-8061234 -34910000", Enlace("T2"));
         }
 
         [Fact]

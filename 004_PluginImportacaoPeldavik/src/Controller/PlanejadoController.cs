@@ -315,13 +315,10 @@ namespace PluginImportacaoPeldavik.Controller
                                             nItinerario.sequencia = i;
                                             nItinerario.calcula_tempo = "F";
                                             nItinerario.proximo_terminal_visivel = "F";
-                                            // The coordinate text is cut to 9 characters or
-                                            // right-padded with '0' to 9 characters, then read as
-                                            // an integer. For example "-2355051234" becomes
-                                            // -23550512 and "-2355" becomes -23550000. A string
-                                            // that does not parse as Int32 throws.
-                                            nItinerario.latitude = Int32.Parse(planitinerario[i].Latitude.ToString().Length > 8 ? planitinerario[i].Latitude.ToString().Substring(0, 9) : planitinerario[i].Latitude.ToString().PadRight(9, '0'));
-                                            nItinerario.longitude = Int32.Parse(planitinerario[i].Longitude.ToString().Length > 8 ? planitinerario[i].Longitude.ToString().Substring(0, 9) : planitinerario[i].Longitude.ToString().PadRight(9, '0'));
+                                            // The host sends the coordinates in millionths of a
+                                            // degree, as they are stored.
+                                            nItinerario.latitude = (int)planitinerario[i].Latitude;
+                                            nItinerario.longitude = (int)planitinerario[i].Longitude;
                                             nItinerario.codigoenlace = insert.codigo;
                                             if (i == planitinerario.Count - 1)
                                             {
@@ -330,11 +327,10 @@ namespace PluginImportacaoPeldavik.Controller
                                             }
                                             else
                                             {
-                                                // The next point is normalised the same way.
                                                 // Dividing by 1,000,000 gives degrees, for example
                                                 // -23550512 gives -23.550512.
-                                                double latitude1 = Int32.Parse(planitinerario[i + 1].Latitude.ToString().Length > 8 ? planitinerario[i + 1].Latitude.ToString().Substring(0, 9) : planitinerario[i + 1].Latitude.ToString().PadRight(9, '0')) / 1000000.0;
-                                                double longitude1 = Int32.Parse(planitinerario[i + 1].Longitude.ToString().Length > 8 ? planitinerario[i + 1].Longitude.ToString().Substring(0, 9) : planitinerario[i + 1].Longitude.ToString().PadRight(9, '0')) / 1000000.0;
+                                                double latitude1 = planitinerario[i + 1].Latitude / 1000000.0;
+                                                double longitude1 = planitinerario[i + 1].Longitude / 1000000.0;
                                                 double latitude2 = nItinerario.latitude / 1000000.0;
                                                 double longitude2 = nItinerario.longitude / 1000000.0;
                                                 nItinerario.distancia = (Int32)DistanciaGPS.DistanciaPontosGPS(longitude1, latitude1, longitude2, latitude2);
