@@ -70,6 +70,8 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     // Taken before CODIGOROUTES is added, so existing records keep their original
                     // value count.
                     List<List<ValorCampo>> allValues = table.Registros.Select(x => x.Valores).ToList();
+                    // Whole records are kept, so their shapes stay with their values.
+                    tempLinhas.AddRange(table.Registros);
 
                     if (indexOfValuesRoutes == -1)
                     {
@@ -97,8 +99,6 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                         {
                             ListaRotas.Add(newRota);
                         }
-                        // The whole record is kept, so its shapes stay with its values.
-                        tempLinhas.Add(table.Registros.First(x => x.Valores == ValoresLinhas));
                     }
 
                 }
