@@ -1,4 +1,4 @@
--- PostgreSQL 15 schema for ImportadorDA (002) and its plug-ins (001, 003, 004).
+-- PostgreSQL 15 schema for ImportadorDA (002) and its plug-ins (PluginFuncaoBrirobex, 003, 004).
 -- Built from shared/inventory/schema.md, checked against the SQL text (Sql_Fb_Pg_*),
 -- the FluentNHibernate maps and the entity classes.
 --
@@ -634,7 +634,7 @@ CREATE TABLE projetos_terminais (
 );
 
 -- =====================================================================
--- J. Sectors — 001 (same database, through 004's session factory)
+-- J. Sectors — PluginFuncaoBrirobex (same database, through 004's session factory)
 -- =====================================================================
 
 CREATE TABLE setores (

@@ -7,10 +7,10 @@ using Xunit;
 namespace Importador.Tests
 {
     /// <summary>
-    /// 001 PluginIdentificarSetor through ExecutarFuncao. Two sectors of one type (SERVICO
-    /// "SETORTESTE1000") and company 2: 1001 a square from -23.55/-46.64 to -23.54/-46.63, 1002
-    /// the same square 0.02° further north (-23.53 to -23.52); company 3 has sector 1003 of the
-    /// same type on 1001's square.
+    /// PluginFuncaoBrirobex's PluginIdentificarSetor through ExecutarFuncao. Two sectors of one
+    /// type (SERVICO "SETORTESTE1000") and company 2: 1001 a square from -23.55/-46.64 to
+    /// -23.54/-46.63, 1002 the same square 0.02° further north (-23.53 to -23.52); company 3 has
+    /// sector 1003 of the same type on 1001's square.
     /// </summary>
     public class BrirobexTests
     {

@@ -37,8 +37,9 @@ namespace PluginImportacaoJalberio.Model
         }
 
         /// <summary>
-        /// As in 001, sessions come from 004's factory (the same database, CommonConfig.bd); only
-        /// native SQL is used, so no maps of this plug-in are needed.
+        /// As in PluginFuncaoBrirobex, sessions come from PluginImportacaoPeldavik's factory (the
+        /// same database, CommonConfig.bd); only native SQL is used, so no maps of this plug-in
+        /// are needed.
         /// </summary>
         public override ISession NewSession
         {
