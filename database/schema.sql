@@ -1,4 +1,4 @@
--- PostgreSQL 15 schema for ImportadorDA (002) and its plug-ins (PluginFuncaoBrirobex, 003, 004).
+-- PostgreSQL 15 schema for ImportadorDA (002) and its plug-ins (PluginFuncaoBrirobex, PluginImportacaoJalberio, 004).
 -- Built from shared/inventory/schema.md, checked against the SQL text (Sql_Fb_Pg_*),
 -- the FluentNHibernate maps and the entity classes.
 --
@@ -54,8 +54,8 @@ CREATE SEQUENCE seq_projetos_linhas_codigo;
 CREATE SEQUENCE seq_projetos_enlaces_codigo;
 CREATE SEQUENCE seq_projetos_terminais_codigo;
 
--- 003: ProximoCodigo_* in its DAWrapper draw from the itinerario, tabelas_dinamicas and
--- registros sequences; the other two only feed column defaults.
+-- PluginImportacaoJalberio: ProximoCodigo_* in its DAWrapper draw from the itinerario,
+-- tabelas_dinamicas and registros sequences; the other two only feed column defaults.
 CREATE SEQUENCE seq_tabelas_dinamicas_itinerario_codigo;
 CREATE SEQUENCE seq_tabelas_dinamicas_veiculos_codigo;
 CREATE SEQUENCE seq_tabelas_dinamicas_codigo;
@@ -466,8 +466,8 @@ CREATE TABLE linhas_cobradores (
 -- G. Vehicles, operations, alarms — 004
 -- =====================================================================
 
--- 003 looks a vehicle up by placa. The last three columns exist only because
--- TabelaFisicaVeiculosMap maps them; the SQL that reads vehicles uses those names as
+-- PluginImportacaoJalberio looks a vehicle up by placa. The last three columns exist only
+-- because TabelaFisicaVeiculosMap maps them; the SQL that reads vehicles uses those names as
 -- aliases of other columns (v.utiliza_operacao_temporeal, empresas, operacoes).
 CREATE TABLE veiculos (
     codigo                      integer PRIMARY KEY,
@@ -499,7 +499,7 @@ CREATE TABLE operacoes_tecnologia (
     codigooperacoes  integer
 );
 
--- 003 looks an operation up by descricao.
+-- PluginImportacaoJalberio looks an operation up by descricao.
 CREATE TABLE operacoes (
     codigo         integer PRIMARY KEY,
     descricao      varchar(200),
@@ -684,14 +684,14 @@ CREATE TABLE setores_areas_coordenadas (
 --   timestamp for ListaSelecaoCondicional, text/varchar for every other field.
 
 -- =====================================================================
--- L. 003 PluginImportacaoJalberio — tables from its row classes
+-- L. PluginImportacaoJalberio — tables from its row classes
 -- =====================================================================
 
 CREATE TABLE tabelas_dinamicas_itinerario (
     codigo                    integer PRIMARY KEY DEFAULT nextval('seq_tabelas_dinamicas_itinerario_codigo'),
     identificador_itinerario  varchar(100),
     descricao_itinerario      varchar(200),
-    status                    varchar(20),     -- 'NIN' / 'INI' / 'FIM' by default (003 Config)
+    status                    varchar(20),     -- 'NIN' / 'INI' / 'FIM' by default (PluginImportacaoJalberio Config)
     datahora_geracao          timestamp,
     situacao_atual            varchar(20),     -- 'ATI' / 'SUS' by default
     operacao                  integer,
@@ -738,7 +738,7 @@ CREATE TABLE tabelas_dinamicas_registros (
     executado                  char(1)
 );
 
--- Template row, read only by 003.
+-- Template row, read only by PluginImportacaoJalberio.
 CREATE TABLE macros_tabela_dinamica (
     codigo                 integer PRIMARY KEY DEFAULT nextval('seq_macros_tabela_dinamica_codigo'),
     codigo_macro_arvore    integer NOT NULL,

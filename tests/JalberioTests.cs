@@ -7,7 +7,7 @@ using Xunit;
 namespace Importador.Tests
 {
     /// <summary>
-    /// 003 PluginImportacaoJalberio: AGENDAMENTO_COLETA (table 34, the CodigoTabelaAGENDAMENTOCOLETA
+    /// PluginImportacaoJalberio: AGENDAMENTO_COLETA (table 34, the CodigoTabelaAGENDAMENTOCOLETA
     /// default) becomes dynamic tables per vehicle. Keys of this part: 3000-3999.
     /// </summary>
     public class JalberioTests
