@@ -9,7 +9,7 @@ using static Importador.Tests.BancoTeste;
 namespace Importador.Tests
 {
     /// <summary>
-    /// 004 PluginImportacaoPeldavik: a planned-timetable batch sent through the service becomes
+    /// PluginImportacaoPeldavik: a planned-timetable batch sent through the service becomes
     /// lines, trips (FCVs), stops, vehicle, crew and projects. Table codes 4001-4008, batches 4000+.
     /// </summary>
     public class PeldavikTests

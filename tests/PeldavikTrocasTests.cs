@@ -11,9 +11,9 @@ using static Importador.Tests.PeldavikTests;
 namespace Importador.Tests
 {
     /// <summary>
-    /// 004 change plug-ins on trips made by a planned-timetable batch (PeldavikTests' metadata):
-    /// vehicle, driver and conductor changes, section cancellation, and reprocessing. Table codes
-    /// 5001-5004, batches 5000+, one execution date per test.
+    /// PluginImportacaoPeldavik's change plug-ins on trips made by a planned-timetable batch
+    /// (PeldavikTests' metadata): vehicle, driver and conductor changes, section cancellation, and
+    /// reprocessing. Table codes 5001-5004, batches 5000+, one execution date per test.
     /// </summary>
     public class PeldavikTrocasTests : IDisposable
     {

@@ -18,8 +18,9 @@ namespace Importador.Tests
     /// Planning integration (002 Controller/DalnoliaRoutes): a LINHASTABELAIMP batch posted to the
     /// planning API stand-in (stubs/RoutesApi), started here as a child process with a plan file.
     /// Metadata of company 80 (tables 8101-8109), so other parts' tables of the same names do not
-    /// clash; batches 8001 and up. The 004 plug-in runs on LINHASTABELAIMP (lines 8101, stops 8102,
-    /// drivers 8108, conductors 8109; terminals 8103, lines 8106 and tables 8107 of the system).
+    /// clash; batches 8001 and up. The PluginImportacaoPeldavik plug-in runs on LINHASTABELAIMP
+    /// (lines 8101, stops 8102, drivers 8108, conductors 8109; terminals 8103, lines 8106 and
+    /// tables 8107 of the system).
     /// </summary>
     public class PlanejamentoRoutesTests : IDisposable, ILogger
     {
@@ -223,8 +224,9 @@ insert into vinculacoes_registros (codigo,codigo_vinculacao_agrupamento,codigo_r
             Assert.Equal("501|Terminal Centro|", Terminal("501"));
             Assert.Equal("502|Terminal Bairro|50:" + Grupo("502"), Terminal("502"));
             Assert.Equal("503|Estacao Norte|30:" + Grupo("503"), Terminal("503"));
-            // 004: each trip's link between the terminals' groups, with the plan's itinerary in order,
-            // in millionths of a degree whatever the digits of the degrees.
+            // PluginImportacaoPeldavik: each trip's link between the terminals' groups, with the
+            // plan's itinerary in order, in millionths of a degree whatever the digits of the
+            // degrees.
             Assert.Equal($"{Grupo("501")}>{Grupo("502")}:-23550500 -46633300,-23560100 -46640200", Enlace("T1"));
             Assert.Equal($"{Grupo("502")}>{Grupo("503")}:-23601200 -46680100,-8061234 -34910000", Enlace("T2"));
         }

@@ -52,8 +52,8 @@ namespace PluginImportacaoJalberio.Model
         /// </summary>
         public List<RegistroHorizontalEntity> CarregarRegistros(TabelaEntity tabela, int codigoLote)
         {
-            // Lidos como o 004 lê os registros de um lote: as linhas verticais agrupadas por
-            // codigo_grupo, as tabelas físicas pelo host.
+            // Lidos como o PluginImportacaoPeldavik lê os registros de um lote: as linhas verticais
+            // agrupadas por codigo_grupo, as tabelas físicas pelo host.
             return DAWrapperPluginImpPeldavik.Instancia.CarregarRegistros(tabela, new LoteEntity() { Codigo = codigoLote });
         }
 
