@@ -1,4 +1,4 @@
--- PostgreSQL 15 schema for ImportadorDA (002) and its plug-ins (PluginFuncaoBrirobex,
+-- PostgreSQL 15 schema for ImportadorDA and its plug-ins (PluginFuncaoBrirobex,
 -- PluginImportacaoJalberio, PluginImportacaoPeldavik), from the SQL text (Sql_Fb_Pg_*), the
 -- FluentNHibernate maps and the entity classes.
 --
@@ -20,13 +20,13 @@ DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET DateStyle = %L', current_datab
 -- (created first: some tables use them as column defaults)
 -- =====================================================================
 
-CREATE SEQUENCE seq_linhas;                             -- 002 ImportadorLinhaMap (002 never saves lines)
+CREATE SEQUENCE seq_linhas;                             -- ImportadorDA ImportadorLinhaMap (ImportadorDA never saves lines)
 CREATE SEQUENCE seq_linhas_codigo;                      -- PluginImportacaoPeldavik ProximoCodigoLinha
-CREATE SEQUENCE seq_linhas_enlaces;                     -- 002 ImportadorLinhaEnlaceMap
+CREATE SEQUENCE seq_linhas_enlaces;                     -- ImportadorDA ImportadorLinhaEnlaceMap
 CREATE SEQUENCE seq_linhas_enlaces_codigo;              -- PluginImportacaoPeldavik TabelaFisicaEnlacesMap
-CREATE SEQUENCE seq_linhas_enlaces_itinerarios;         -- 002 ImportadorLinhaEnlaceItinerarioMap
+CREATE SEQUENCE seq_linhas_enlaces_itinerarios;         -- ImportadorDA ImportadorLinhaEnlaceItinerarioMap
 CREATE SEQUENCE seq_linhas_enlaces_itinerario_codigo;   -- PluginImportacaoPeldavik TabelaFisicaEnlacesItinerariosMap
-CREATE SEQUENCE seq_tab_vert_repositorio_codigo;        -- 002 and PluginImportacaoPeldavik repository and group codes (one generator on Firebird)
+CREATE SEQUENCE seq_tab_vert_repositorio_codigo;        -- ImportadorDA and PluginImportacaoPeldavik repository and group codes (one generator on Firebird)
 CREATE SEQUENCE seq_integracao_controle_codigo;
 CREATE SEQUENCE seq_integracao_tabelas_codigo;
 CREATE SEQUENCE seq_integracao_logs_codigo;
@@ -63,7 +63,7 @@ CREATE SEQUENCE seq_tabelas_dinamicas_registros_codigo;
 CREATE SEQUENCE seq_macros_tabela_dinamica_codigo;
 
 -- =====================================================================
--- A. Vertical-table metadata (002, read)
+-- A. Vertical-table metadata (ImportadorDA, read)
 -- =====================================================================
 
 CREATE TABLE tabelas_verticais (
@@ -124,7 +124,7 @@ CREATE TABLE tab_vert_associacao (
 );
 
 -- =====================================================================
--- B. Import control (002 writes, 004 reads)
+-- B. Import control (ImportadorDA writes, PluginImportacaoPeldavik reads)
 -- =====================================================================
 
 CREATE TABLE integracao_controle (
@@ -238,7 +238,7 @@ CREATE TABLE fusos_horarios (
 -- E. Lines, links, itineraries (planning)
 -- =====================================================================
 
--- Columns mapped by only 002 or only PluginImportacaoPeldavik stay nullable: the other one omits them.
+-- Columns mapped by only ImportadorDA or only PluginImportacaoPeldavik stay nullable: the other one omits them.
 CREATE TABLE linhas (
     codigo                       integer PRIMARY KEY,
     codigoempresa                integer,

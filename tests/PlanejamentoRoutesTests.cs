@@ -15,12 +15,12 @@ using static Importador.Tests.BancoTeste;
 namespace Importador.Tests
 {
     /// <summary>
-    /// Planning integration (002 Controller/DalnoliaRoutes): a LINHASTABELAIMP batch posted to the
-    /// planning API stand-in (stubs/RoutesApi), started here as a child process with a plan file.
-    /// Metadata of company 80 (tables 8101-8109), so other parts' tables of the same names do not
-    /// clash; batches 8001 and up. The PluginImportacaoPeldavik plug-in runs on LINHASTABELAIMP
-    /// (lines 8101, stops 8102, drivers 8108, conductors 8109; terminals 8103, lines 8106 and
-    /// tables 8107 of the system).
+    /// Planning integration (ImportadorDA Controller/DalnoliaRoutes): a LINHASTABELAIMP batch
+    /// posted to the planning API stand-in (stubs/RoutesApi), started here as a child process with
+    /// a plan file. Metadata of company 80 (tables 8101-8109), so other parts' tables of the same
+    /// names do not clash; batches 8001 and up. The PluginImportacaoPeldavik plug-in runs on
+    /// LINHASTABELAIMP (lines 8101, stops 8102, drivers 8108, conductors 8109; terminals 8103,
+    /// lines 8106 and tables 8107 of the system).
     /// </summary>
     public class PlanejamentoRoutesTests : IDisposable, ILogger
     {
