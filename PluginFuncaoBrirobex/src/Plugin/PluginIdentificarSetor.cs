@@ -55,7 +55,7 @@ namespace PluginFuncaoBrirobex.Plugin
 
                 // Throws if the shared session lacks "CodigoEmpresa"; the outer catch then turns
                 // it into a failed result.
-                var codigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+                var codigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
                 var latitude = (double)parametros["LATITUDE"];
                 var longitude = (double)parametros["LONGITUDE"];
                 // PROTOCOLO and SERVICO are required; a missing key or a non-string value throws
