@@ -38,8 +38,7 @@ namespace PluginFuncaoBrirobex.Model
 
         internal List<Setores> CarregarSetores(int codigoEmpresa, string tipo)
         {
-            var result = SelectSqlNoMap<Setores>(Sql_Fb_Pg_PluginFuncaoBrirobex.Setores.Sql, new { codigo_empresa = codigoEmpresa, tipo_setor = tipo }).ToList();
-            return result;
+            return SelectSqlNoMap<Setores>(Sql_Fb_Pg_PluginFuncaoBrirobex.Setores.Sql, new { codigo_empresa = codigoEmpresa, tipo_setor = tipo }).ToList();
         }
 
         /// <summary>
@@ -65,8 +64,7 @@ namespace PluginFuncaoBrirobex.Model
             // Iniciar must run before Validar, since it builds the points and bounding box that
             // Validar reads.
             dictAreas.Values.ToList().ForEach(x => x.Iniciar());
-            var result = dictAreas.Values.ToList();
-            return result;
+            return dictAreas.Values.ToList();
         }
 
     }

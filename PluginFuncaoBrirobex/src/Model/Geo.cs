@@ -47,8 +47,7 @@ namespace PluginFuncaoBrirobex.Model
            if (r > 1)
                return retaFinal;
            
-           Ponto result = new Ponto((retaInicial.Latitude + (r * retaSegY)),  (retaInicial.Longitude + (r * retaSegX))); 
-           return result;
+           return new Ponto((retaInicial.Latitude + (r * retaSegY)),  (retaInicial.Longitude + (r * retaSegX)));
         }
     }   
 }
