@@ -56,7 +56,7 @@ namespace PluginImportacaoJalberio.Plugin
             // Throws if the session lacks "CodigoEmpresa" or holds a non-int value. This runs
             // before the try in the controller, so the caller sees the exception.
             Config.Configuracao.CodigoEmpresa =
-                (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+                (int)PluginSharedMemory.Session["CodigoEmpresa"];
 
             ImportacaoController imp = new ImportacaoController();
 
