@@ -273,8 +273,6 @@ namespace PluginImportacaoJalberio.Config
                 {
                     bool retorno = false;
 
-                    Assembly a = Assembly.GetExecutingAssembly();
-
                     Type t = typeof(CampoStatusValoresPossiveis);
 
                     PropertyInfo[] fields = t.GetProperties(BindingFlags.Static | BindingFlags.Public);
@@ -316,8 +314,6 @@ namespace PluginImportacaoJalberio.Config
                 public static bool Validar(string valor)
                 {
                     bool retorno = false;
-
-                    Assembly a = Assembly.GetExecutingAssembly();
 
                     Type t = typeof(CampoSituacaoAtualValoresPossiveis);
 

@@ -225,9 +225,7 @@ namespace PluginImportacaoJalberio.Controller
 
             unidade = string.Format("{0," + tamUnidade.ToString() + ":S}", unidade).Substring(0, tamUnidade);
 
-            string textoExibicao = numeroOS + descricao + quantidade + unidade;
-
-            return textoExibicao;
+            return numeroOS + descricao + quantidade + unidade;
         }
     }
 }
