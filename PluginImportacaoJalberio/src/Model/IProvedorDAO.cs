@@ -21,12 +21,9 @@ namespace PluginImportacaoJalberio.Model
         void Inserir_TABELAS_DINAMICAS(TabelaFisica_TABELAS_DINAMICAS tabDinamica);
         void Inserir_TABELAS_DINAMICAS_REGISTRO(TabelaFisica_TABELAS_DINAMICAS_REGISTROS tab_din_registro);
 
-        /// <summary>
-        /// The controller passes the operation description, not a code, as the first argument.
-        /// </summary>
-        TabelaFisica_MACROS_TABELA_DINAMICA CarregarMacrosTabelasDinamicas(string codOperacao, string campoReferencia, string descMacro);
+        TabelaFisica_MACROS_TABELA_DINAMICA CarregarMacrosTabelasDinamicas(string descOperacao, string campoReferencia, string descMacro);
         int? CarregarCodigoOperacao(string descricaoOperacao);
-        int? CarregarCodigoVeiculo(string identificadorVeiculoAtual);
+        int? CarregarCodigoVeiculo(string placaVeiculo);
 
         int ProximoCodigo_TABELAS_DINAMICAS_ITINERARIO();
         int ProximoCodigo_TABELAS_DINAMICAS_REGISTRO();
