@@ -74,8 +74,7 @@ namespace PluginImportacaoJalberio.Controller
                         tab_din_itinerario.SITUACAO_ATUAL = Configuracao.Tabela_AGENDAMENTO_COLETA.CampoSituacaoAtualValoresPossiveis.ATIVO;
                         tab_din_itinerario.OPERACAO = m_DAO.CarregarCodigoOperacao(Configuracao.DescricaoOperacao);
                         tab_din_itinerario.PERIODO_EXE_ROTA_INI = null;
-                        // PERIODO_EXE_ROTA_FIM is never set, so it keeps its default of null.
-                        tab_din_itinerario.PERIODO_EXE_ROTA_INI = null;
+                        tab_din_itinerario.PERIODO_EXE_ROTA_FIM = null;
                         m_DAO.Inserir_TABELAS_DINAMICAS_ITINERARIO(tab_din_itinerario);
 
                         TabelaFisica_TABELAS_DINAMICAS_VEICULOS tab_din_veiculos = new TabelaFisica_TABELAS_DINAMICAS_VEICULOS();
