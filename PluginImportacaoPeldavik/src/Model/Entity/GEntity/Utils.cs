@@ -73,13 +73,13 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         public static double DistanciaLatLng(GLatLng P1, GLatLng P2)
         {
             // DistanciaPontosGPS takes longitude before latitude, hence the swapped order.
-            var Result = DistanciaGPS.DistanciaPontosGPS((Double)P1.Lng, (Double)P1.Lat, (Double)P2.Lng, (Double)P2.Lat);
+            var Result = DistanciaGPS.DistanciaPontosGPS(P1.Lng, P1.Lat, P2.Lng, P2.Lat);
             return Result;
         }
 
         public static double DistanciaLatLng(double Lat1, double Lng1, double Lat2, double Lng2)
         {
-            var Result = DistanciaGPS.DistanciaPontosGPS((Double)Lng1, (Double)Lat1, (Double)Lng2, (Double)Lat2);
+            var Result = DistanciaGPS.DistanciaPontosGPS(Lng1, Lat1, Lng2, Lat2);
             return Result;
         }
 
@@ -116,10 +116,10 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public static double DistanciaRetaPontoNew(GLatLng ptr1, GLatLng ptr2, GLatLng Point)
         {
-            var h1 = (Double)ptr2.Lng - (Double)ptr1.Lng;
-            var h2 = (Double)ptr2.Lat - (Double)ptr1.Lat;
-            var t = ((Double)Point.Lng - (Double)ptr1.Lng) * h1;
-            t += ((Double)Point.Lat - (Double)ptr1.Lat) * h2;
+            var h1 = ptr2.Lng - ptr1.Lng;
+            var h2 = ptr2.Lat - ptr1.Lat;
+            var t = (Point.Lng - ptr1.Lng) * h1;
+            t += (Point.Lat - ptr1.Lat) * h2;
             if ((h1 * h1 + h2 * h2) > 0)
                 t /= h1 * h1 + h2 * h2;
             else
@@ -128,21 +128,21 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
             Double Dist;
             if (t < 0)
             {
-                Dist = DistanciaGPS.DistanciaPontosGPS((Double)ptr1.Lng, (Double)ptr1.Lat,
-                    (Double)Point.Lng, (Double)Point.Lat);
+                Dist = DistanciaGPS.DistanciaPontosGPS(ptr1.Lng, ptr1.Lat,
+                    Point.Lng, Point.Lat);
             }
             else if (t > 1)
             {
-                Dist = DistanciaGPS.DistanciaPontosGPS((Double)ptr2.Lng, (Double)ptr2.Lat,
-                    (Double)Point.Lng, (Double)Point.Lat);
+                Dist = DistanciaGPS.DistanciaPontosGPS(ptr2.Lng, ptr2.Lat,
+                    Point.Lng, Point.Lat);
             }
             else
             {
                 Pf = new GLatLng();
-                Pf.Lng = (Double)ptr1.Lng + t * h1;
-                Pf.Lat = (Double)ptr1.Lat + t * h2;
-                Dist = DistanciaGPS.DistanciaPontosGPS((Double)Pf.Lng, (Double)Pf.Lat,
-                    (Double)Point.Lng, (Double)Point.Lat);
+                Pf.Lng = ptr1.Lng + t * h1;
+                Pf.Lat = ptr1.Lat + t * h2;
+                Dist = DistanciaGPS.DistanciaPontosGPS(Pf.Lng, Pf.Lat,
+                    Point.Lng, Point.Lat);
             }
             return Dist;
         }
