@@ -90,8 +90,7 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public bool Contem(GLatLng Point, int Raio)
         {
-            bool Result = false;
-            return Result;
+            return false;
         }
     }
 }

@@ -116,9 +116,7 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public string toJSON()
         {
-            string Result = "";
-
-            return Result;
+            return "";
         }
 
         public GLatLng Centro()
@@ -153,11 +151,10 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public bool ContemBounds(GBounds Bounds)
         {
-            bool Result = Contem(Bounds.NorthEast)
+            return Contem(Bounds.NorthEast)
                                 && Contem(Bounds.NorthWest())
                                 && Contem(Bounds.SouthWest)
                                 && Contem(Bounds.SouthEast());
-            return Result;
         }
 
         /// <summary>
@@ -166,9 +163,7 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public bool Intersects(GBounds Bounds)
         {
-            bool Result;
-
-            Result = (Contem(Bounds.NorthEast)
+            return (Contem(Bounds.NorthEast)
                                 || Contem(Bounds.NorthWest())
                                 || Contem(Bounds.SouthWest)
                                 || Contem(Bounds.SouthEast())
@@ -178,7 +173,6 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
                                 || Bounds.Contem(SouthEast()))
                                 || ((Bounds.North() <= North()) && (Bounds.South() >= South()) && (Bounds.East() >= East()) && (Bounds.West() <= West()))
                                 || ((Bounds.North() >= North()) && (Bounds.South() <= South()) && (Bounds.East() <= East()) && (Bounds.West() >= West()));
-            return Result;
         }
 
         public GLatLng NorthWest()
@@ -201,32 +195,27 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public double North()
         {
-            double Result = fNorthEast.Lat;
-            return Result;
+            return fNorthEast.Lat;
         }
 
         public double South()
         {
-            double Result = fSouthWest.Lat;
-            return Result;
+            return fSouthWest.Lat;
         }
 
         public double East()
         {
-            double Result = fNorthEast.Lng;
-            return Result;
+            return fNorthEast.Lng;
         }
 
         public double West()
         {
-            double Result = fSouthWest.Lng;
-            return Result;
+            return fSouthWest.Lng;
         }
 
         public bool IsEmpty()
         {
-            bool Result = Utils.GLatLngIsNull(fNorthEast) && Utils.GLatLngIsNull(fSouthWest);
-            return Result;
+            return Utils.GLatLngIsNull(fNorthEast) && Utils.GLatLngIsNull(fSouthWest);
         }
     }
 }

@@ -34,24 +34,19 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public static string GLatLngToString(GLatLng Pt)
         {
-            string Result = Convert.ToDouble(Pt.Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+            return Convert.ToDouble(Pt.Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
                          + Convert.ToDouble(Pt.Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo);
-
-            return Result;
         }
 
         public static string GLatLngToJSON(GLatLng Pt)
         {
-            string Result = GLatLngToJSON(Pt.Lat, Pt.Lng);
-
-            return Result;
+            return GLatLngToJSON(Pt.Lat, Pt.Lng);
         }
 
         public static string GLatLngToJSON(double Lat, double Lng)
         {
-            string Result = "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+            return "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
                          + Convert.ToDouble(Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ")";
-            return Result;
         }
 
         /// <summary>
@@ -73,21 +68,18 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         public static double DistanciaLatLng(GLatLng P1, GLatLng P2)
         {
             // DistanciaPontosGPS takes longitude before latitude, hence the swapped order.
-            var Result = DistanciaGPS.DistanciaPontosGPS(P1.Lng, P1.Lat, P2.Lng, P2.Lat);
-            return Result;
+            return DistanciaGPS.DistanciaPontosGPS(P1.Lng, P1.Lat, P2.Lng, P2.Lat);
         }
 
         public static double DistanciaLatLng(double Lat1, double Lng1, double Lat2, double Lng2)
         {
-            var Result = DistanciaGPS.DistanciaPontosGPS(Lng1, Lat1, Lng2, Lat2);
-            return Result;
+            return DistanciaGPS.DistanciaPontosGPS(Lng1, Lat1, Lng2, Lat2);
         }
 
         public static double DistanciaLatLng_Int(Int32 Lat1, Int32 Lng1, Int32 Lat2, Int32 Lng2)
         {
             // Integer inputs are millionths of a degree, as stored in the database.
-            var Result = DistanciaGPS.DistanciaPontosGPS((Double)Lng1 / 1000000D, (Double)Lat1 / 1000000D, (Double)Lng2 / 1000000D, (Double)Lat2 / 1000000D);
-            return Result;
+            return DistanciaGPS.DistanciaPontosGPS((Double)Lng1 / 1000000D, (Double)Lat1 / 1000000D, (Double)Lng2 / 1000000D, (Double)Lat2 / 1000000D);
         }
 
         public static double DistanciaRetaPonto(GLatLng ptr1, GLatLng ptr2, GLatLng Point)
