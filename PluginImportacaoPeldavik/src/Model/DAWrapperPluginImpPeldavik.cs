@@ -1080,8 +1080,7 @@ namespace PluginImportacaoPeldavik.Model
         public int ProximoCodigoItinerario()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaLinhasEntidades.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoTabelaRepositorio()
@@ -1089,57 +1088,49 @@ namespace PluginImportacaoPeldavik.Model
            // This draws from the same generator as ProximoCodigoRepositorio, so codes from the two
            // methods never repeat each other.
            string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaVerticalRegistrosTabela.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode; 
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoLinhaFisica()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaLinhasInsert.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoLinhaTabela()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaLinhasTabelas.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoProjeto()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaProjetos.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoProjetoEnlace()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaProjetosEnlaces.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoProjetoLinha()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaProjetosLinhas.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoProjetoTerminal()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaProjetosTerminais.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public int ProximoCodigoRepositorio()
         {
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaVerticalRegistrosTabela.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            return ccCode;
+            return Convert.ToInt32(SelectSqlUniqueResult(sql, null));
         }
 
         public void ReprocessarOperacao(int codigoOperacao)
@@ -1147,12 +1138,12 @@ namespace PluginImportacaoPeldavik.Model
             // The primary key of the reprocessing row is taken from the generator before saving.
             // The row is created with processado "F".
             string sql = string.Format(IncrementaSequence_Generator.Sql, Sql_Fb_Pg_PluginPeldavik.TabelaFisicaOperacaoRealizada.Increment);
-            int ccCode = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
-            Logger.Log(string.Format("ReprocessarOperacao {0}, PK {1}", codigoOperacao, ccCode));
+            int codigoReprocessar = Convert.ToInt32(SelectSqlUniqueResult(sql, null));
+            Logger.Log(string.Format("ReprocessarOperacao {0}, PK {1}", codigoOperacao, codigoReprocessar));
 
             TabelaFisicaOperacoesRealizadasReprocessar reprocessar = new TabelaFisicaOperacoesRealizadasReprocessar()
             {
-                codigo = ccCode,
+                codigo = codigoReprocessar,
                 codigo_veiculos_op_real = codigoOperacao,
                 processado = "F"
             };
