@@ -583,20 +583,20 @@ namespace PluginImportacaoPeldavik.Model
                     {
                         try
                         {
-                            RegistroHorizontalEntity ff;
+                            RegistroHorizontalEntity registroHorizontal;
                             // The vertical rows are grouped by codigo_grupo into one horizontal
                             // record per group. The order of the list follows the first time each
                             // group appears in the query result.
-                            if (!registrosHorizontais.TryGetValue(registro.codigo_grupo.Value, out ff))
+                            if (!registrosHorizontais.TryGetValue(registro.codigo_grupo.Value, out registroHorizontal))
                             {
-                                ff = new RegistroHorizontalEntity()
+                                registroHorizontal = new RegistroHorizontalEntity()
                                 {
                                     Tabela = TabelaEntity.Cache[registro.codigo_tabela.Value],
                                     CodigoGrupo = registro.codigo_grupo.Value,
                                     CodigoControle = registro.codigo_controle.HasValue ? registro.codigo_controle.Value : 0
                                 };
-                                registrosHorizontais[registro.codigo_grupo.Value] = ff;
-                                linhas.Add(ff);
+                                registrosHorizontais[registro.codigo_grupo.Value] = registroHorizontal;
+                                linhas.Add(registroHorizontal);
                             }
 
                             // The field code must belong to tabela.Campos. Otherwise the
@@ -608,7 +608,7 @@ namespace PluginImportacaoPeldavik.Model
                             {
                                 Codigo = registro.codigo,
                                 Campo = campo,
-                                Registro = ff,
+                                Registro = registroHorizontal,
                                 Entidade = registro,
                                 Novo = false
                             };
@@ -618,28 +618,28 @@ namespace PluginImportacaoPeldavik.Model
                             string valorCampo = registroCampo.Valor;
                             #endregion
 
-                            ff[registro.codigo_campo.Value.ToString()] = valorCampo;
-                            ff.ValoresNome[campo.Descricao] = valorCampo;
-                            ff.ValoresCodigo[campo.Codigo] = valorCampo;
-                            ff.Registros.Add(registroCampo);
+                            registroHorizontal[registro.codigo_campo.Value.ToString()] = valorCampo;
+                            registroHorizontal.ValoresNome[campo.Descricao] = valorCampo;
+                            registroHorizontal.ValoresCodigo[campo.Codigo] = valorCampo;
+                            registroHorizontal.Registros.Add(registroCampo);
                         }
                         catch { throw; }
                     }
                     // Every field of the table is given an entry for every record. Fields that
                     // have no stored row get Novo = true and an entity with codigo 0, which marks
                     // them for insertion rather than update.
-                    linhas.ForEach(ff =>
+                    linhas.ForEach(registroHorizontal =>
                     {
                         // Popular aqueles que não existem mais
                         foreach (var campo in tabela.Campos)
                         {
-                            if (!ff.Registros.Any(r => r.Campo.Codigo == campo.Codigo))
+                            if (!registroHorizontal.Registros.Any(r => r.Campo.Codigo == campo.Codigo))
                             {
                                 #region Criar Registro
                                 RegistroCampoEntity registroCampo = new RegistroCampoEntity()
                                 {
                                     Campo = campo,
-                                    Registro = ff,
+                                    Registro = registroHorizontal,
                                     Entidade = new TabelaVerticalRegistrosLote()
                                     {
                                         codigo = 0
@@ -651,10 +651,10 @@ namespace PluginImportacaoPeldavik.Model
                                 // A field without a stored row reads as an empty string through
                                 // the indexer. It reads as null through ValoresNome and
                                 // ValoresCodigo.
-                                ff[campo.Codigo.ToString()] = string.Empty;
-                                ff.ValoresNome[campo.Descricao] = null;
-                                ff.ValoresCodigo[campo.Codigo] = null;
-                                ff.Registros.Add(registroCampo);
+                                registroHorizontal[campo.Codigo.ToString()] = string.Empty;
+                                registroHorizontal.ValoresNome[campo.Descricao] = null;
+                                registroHorizontal.ValoresCodigo[campo.Codigo] = null;
+                                registroHorizontal.Registros.Add(registroCampo);
                             }
                         }
                     });
