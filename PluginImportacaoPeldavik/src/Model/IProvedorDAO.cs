@@ -81,7 +81,7 @@ namespace PluginImportacaoPeldavik.Model
         List<int> CarregarAlarmes(int codigoVeiculo, DateTime inicio, DateTime fim);
         void DeletarAlarme(int alarme);
         void DeletarOperacao(int operacao);
-        void InserirOperacao(TabelaFisicaOperacaoRealizada x);
+        void InserirOperacao(TabelaFisicaOperacaoRealizada operacao);
         int ProximoCodigoRepositorio();
         void InserirRegistro(TabelaVerticalRegistrosTabela registro);
         void InserirEnlace(TabelaFisicaEnlaces enlace);
