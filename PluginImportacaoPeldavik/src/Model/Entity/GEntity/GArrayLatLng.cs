@@ -46,12 +46,12 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
                 for (int a = 0; a < Pontos.Count; a++)
                 {
-                    GLatLng xx;
+                    GLatLng ponto;
 
-                    xx = new GLatLng();
-                    xx.Lat = (double)Pontos[a].latitude / 1000000;
-                    xx.Lng = (double)Pontos[a].longitude / 1000000;
-                    fLista.Add(xx);
+                    ponto = new GLatLng();
+                    ponto.Lat = (double)Pontos[a].latitude / 1000000;
+                    ponto.Lng = (double)Pontos[a].longitude / 1000000;
+                    fLista.Add(ponto);
                     // Index a matches the point just added only because the list was empty before
                     // the loop.
                     fBounds.Extend(fLista[a]);
@@ -77,13 +77,13 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public int Add(double Lat, double Lng, string HTML, DateTime DataHora, DateTime TempoParado)
         {
-            GLatLng xx;
+            GLatLng ponto;
 
-            xx = new GLatLng();
-            xx.Lat = Lat;
-            xx.Lng = Lng;
-            xx.DataHora = DataHora;
-            fLista.Add(xx);
+            ponto = new GLatLng();
+            ponto.Lat = Lat;
+            ponto.Lng = Lng;
+            ponto.DataHora = DataHora;
+            fLista.Add(ponto);
             fBounds.Extend(fLista[fLista.Count - 1]);
             return fLista.Count - 1;
         }

@@ -40,12 +40,12 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public void Extend(double Lat, double Lng)
         {
-            GLatLng xx;
+            GLatLng ponto;
 
-            xx = new GLatLng();
-            xx.Lat = Lat;
-            xx.Lng = Lng;
-            Extend(xx);
+            ponto = new GLatLng();
+            ponto.Lat = Lat;
+            ponto.Lng = Lng;
+            Extend(ponto);
         }
 
         public void Extend(GLatLng Point)
