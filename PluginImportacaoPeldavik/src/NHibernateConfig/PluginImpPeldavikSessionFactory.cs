@@ -16,14 +16,14 @@ namespace PluginImportacaoPeldavik.NHibernateConfig
         /// Once built, the factory is cached for the life of the process, so later changes to the
         /// database choice or connection string are not picked up.
         /// </summary>
-        private static ISessionFactory session;
+        private static ISessionFactory s_SessionFactory;
 
         public static ISessionFactory CreateSession()
         {
             // The null check carries no lock, so two threads arriving together can each build a
             // factory, and the later assignment replaces the earlier.
-            if(session != null)
-                return session;
+            if(s_SessionFactory != null)
+                return s_SessionFactory;
 
             IPersistenceConfigurer configuraConexao;
             // Any database other than Firebird is configured with the PostgreSQL 8.2 dialect, and
@@ -76,9 +76,9 @@ namespace PluginImportacaoPeldavik.NHibernateConfig
 
             // Building the factory is the costly step, and it is where mapping or connection
             // errors show up.
-            session = config.BuildSessionFactory();
+            s_SessionFactory = config.BuildSessionFactory();
 
-            return session;
+            return s_SessionFactory;
         }
 
         /// <summary>
