@@ -19,8 +19,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public const double epsilon = 1.0e-12;
         /// <summary>
-        /// Guards the cos2Alpha division: when tU1 (cos squared of alpha) is this small the line is
-        /// equatorial and cos2Alpha is taken as zero.
+        /// Guards the cos2SigmaM division: when cosSqAlpha (cos squared of alpha) is this small the
+        /// line is equatorial and cos2SigmaM is taken as zero.
         /// </summary>
         public const double MinNumber = 1.0e-50;
         public const int MaxI = 100;
@@ -34,10 +34,10 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         public static double DistanciaPontosGPS(double Lon1, double Lat1, double Lon2, double Lat2)
         {
             double L, U1, U2, lambda, lambdaOld, sinLambda, cosLambda, sinSigma;
-            double cosSigma, sigma, sinAlpha, cos2Alpha, C;
+            double cosSigma, sigma, sinAlpha, cos2SigmaM, C;
             double cosU1, sinU1, cosU2, sinU2;
             int iterCount = 0;
-            double tU1, tU2, AA, BB, DD, DeltaSigma, s;
+            double cosSqAlpha, cos2SigmaMSq, AA, BB, DD, DeltaSigma, s;
 
             // Identical points would give sinSigma of zero and a division by zero at the sinAlpha
             // step, so they return before the loop.
@@ -81,29 +81,29 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
                     // Dividing by sinSigma yields NaN for antipodal or coincident points that get
                     // past the early return.
                     sinAlpha = cosU1 * cosU2 * sinLambda / sinSigma;
-                    tU1 = (1 + sinAlpha) * (1 - sinAlpha);
+                    cosSqAlpha = (1 + sinAlpha) * (1 - sinAlpha);
 
-                    if (Math.Abs(tU1) < MinNumber)
-                        cos2Alpha = 0;
+                    if (Math.Abs(cosSqAlpha) < MinNumber)
+                        cos2SigmaM = 0;
                     else
-                        cos2Alpha = cosSigma - 2.0 * sinU1 * sinU2 / tU1;
+                        cos2SigmaM = cosSigma - 2.0 * sinU1 * sinU2 / cosSqAlpha;
 
-                    C = (F / 16.0) * tU1 * (4.0 + F * (4.0 - 3.0 * tU1));
-                    tU2 = Math.Pow(cos2Alpha, 2);
-                    lambda = L + (1 - C) * F * sinAlpha * (sigma + C * sinSigma * (cos2Alpha + C * cosSigma * (-1.0 + 2.0 * tU2)));
+                    C = (F / 16.0) * cosSqAlpha * (4.0 + F * (4.0 - 3.0 * cosSqAlpha));
+                    cos2SigmaMSq = Math.Pow(cos2SigmaM, 2);
+                    lambda = L + (1 - C) * F * sinAlpha * (sigma + C * sinSigma * (cos2SigmaM + C * cosSigma * (-1.0 + 2.0 * cos2SigmaMSq)));
                     iterCount++;
 
                 } while (iterCount < MaxI && Math.Abs(lambda - lambdaOld) > epsilon);
 
                 // AA is u squared; BB and DD are the series coefficients A and B of the distance
                 // formula.
-                AA = ep_Sqr * tU1;
+                AA = ep_Sqr * cosSqAlpha;
 
                 BB = 1.0 + AA / 16384 * (4096.0 + AA * (-768.0 + AA * (320.0 - 175.0 * AA)));
 
                 DD = AA / 1024 * (256.0 + AA * (-128.0 + AA * (74.0 - 47.0 * AA)));
 
-                DeltaSigma = DD * sinSigma * (cos2Alpha + DD / 4.0 * ((-1.0 + 2.0 * tU2) * cosSigma - DD / 6.0 * (-3.0 + 4.0 * Math.Pow(sinSigma, 2)) * (-3.0 + 4.0 * tU2) * cos2Alpha));
+                DeltaSigma = DD * sinSigma * (cos2SigmaM + DD / 4.0 * ((-1.0 + 2.0 * cos2SigmaMSq) * cosSigma - DD / 6.0 * (-3.0 + 4.0 * Math.Pow(sinSigma, 2)) * (-3.0 + 4.0 * cos2SigmaMSq) * cos2SigmaM));
 
                 s = b * BB * (sigma - DeltaSigma);
 
