@@ -86,10 +86,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public bool Contem(GLatLng Point)
         {
-            bool Result = false;
             var Distancia = Utils.DistanciaLatLng(fCentro, Point);
-            Result = Distancia <= fRaio;
-            return Result;
+            return Distancia <= fRaio;
         }
 
         /// <summary>
@@ -98,10 +96,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
         /// </summary>
         public bool Contem(GLatLng Point, int Raio)
         {
-            bool Result = false;
             var Distancia = Utils.DistanciaLatLng(fCentro, Point);
-            Result = Distancia <= Raio;
-            return Result;
+            return Distancia <= Raio;
         }
 
         /// <summary>
