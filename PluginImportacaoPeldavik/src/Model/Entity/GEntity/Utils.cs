@@ -34,8 +34,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public static string GLatLngToString(GLatLng Pt)
         {
-            return Convert.ToDouble(Pt.Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
-                         + Convert.ToDouble(Pt.Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo);
+            return Pt.Lat.ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+                         + Pt.Lng.ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo);
         }
 
         public static string GLatLngToJSON(GLatLng Pt)
@@ -45,8 +45,8 @@ namespace PluginImportacaoPeldavik.Model.Entity.GEntity
 
         public static string GLatLngToJSON(double Lat, double Lng)
         {
-            return "new GLatLng(" + Convert.ToDouble(Lat).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
-                         + Convert.ToDouble(Lng).ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ")";
+            return "new GLatLng(" + Lat.ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ","
+                         + Lng.ToString("0.000000", System.Globalization.NumberFormatInfo.InvariantInfo) + ")";
         }
 
         /// <summary>
