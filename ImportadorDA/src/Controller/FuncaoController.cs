@@ -35,7 +35,7 @@ namespace ImportadorDA.Controller
 						{
 							// Status 2 means a load or validation failure; 3 means the script
 							// could not start or run; 1 means success.
-							resultado.Status = 2;
+							resultado.Status = FuncaoResult.StatusNaoExecutada;
 							return resultado;
 						}
 						// Names are trimmed and upper-cased in place, so the caller's array is
@@ -47,13 +47,13 @@ namespace ImportadorDA.Controller
 						var validador = new ValidadorFuncoesController ();
 						if (!validador.ValidarFuncao (funcao, nomesParametros, valoresParametros, mensagens, out tabelaDestino, out parametros))
 						{
-							resultado.Status = 2;
+							resultado.Status = FuncaoResult.StatusNaoExecutada;
 							return resultado;
 						}
 						if (tabelaDestino.Scripts == null || tabelaDestino.Scripts.Count == 0)
 						{
 							mensagens.Add ("A função está sem scripts associados.");
-							resultado.Status = 2;
+							resultado.Status = FuncaoResult.StatusNaoExecutada;
 							return resultado;
 						}
 						// Only the first linked script is run; any other scripts are ignored.
@@ -65,7 +65,7 @@ namespace ImportadorDA.Controller
 								string mensagemErro;
 								if (controller.ExecutarFuncao (parametros, camposResultado, out mensagemErro))
 								{
-									resultado.Status = 1;
+									resultado.Status = FuncaoResult.StatusSucesso;
 									resultado.CamposResultado = new string[camposResultado.Count];
 									resultado.ValoresResultado = new string[camposResultado.Count];
 									var i = 0;
@@ -81,12 +81,12 @@ namespace ImportadorDA.Controller
 								}
 								else
 								{
-									resultado.Status = 3;
+									resultado.Status = FuncaoResult.StatusExecutadaFalhas;
 									resultado.MensagemErro = mensagemErro;
 								}
 							}
 							else
-								resultado.Status = 3;
+								resultado.Status = FuncaoResult.StatusExecutadaFalhas;
 						}
 					}
 					finally
