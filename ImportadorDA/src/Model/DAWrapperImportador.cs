@@ -146,10 +146,10 @@ namespace ImportadorDA.Model
 				if (!cacheTabelas.TryGetValue(tabela.codigo, out var t))
 				{
 					t = new TabelaEntity(){
-						Codigo = (int)tabela.codigo,
+						Codigo = tabela.codigo,
 						Descricao = tabela.descricao,
 						Fisica = tabela.fisica == "T",
-						CodigoTipo = (int)tabela.codigo_tipo,
+						CodigoTipo = tabela.codigo_tipo,
 						Campos = new List<CampoEntity>()
 					};
 					cacheTabelas[t.Codigo] = t;
@@ -159,7 +159,7 @@ namespace ImportadorDA.Model
 				}
 				
 				var campo = new CampoEntity();
-				campo.Codigo = (int)tabela.codigo_campo;
+				campo.Codigo = tabela.codigo_campo;
 				campo.Descricao = tabela.descricao_campo;
 				campo.NomeAmigavel = tabela.nome_amigavel;
 				campo.TipoCampo = (TiposCampo)tabela.codigo_campo_tipo;
@@ -221,11 +221,11 @@ namespace ImportadorDA.Model
 					continue;
 				}
 				var a = new AssociacaoTabelaEntity();
-				a.Codigo = (int)associacao.codigo;
-				a.TabelaPai = TabelaEntity.Cache[(int)associacao.codigo_tabela_pai];
-				a.CampoPai = CampoEntity.Cache[(int)associacao.codigo_campo_pai];
-				a.TabelaFilho = TabelaEntity.Cache[(int)associacao.codigo_tabela_filho];
-				a.CampoFilho = CampoEntity.Cache[(int)associacao.codigo_campo_filho];
+				a.Codigo = associacao.codigo;
+				a.TabelaPai = TabelaEntity.Cache[associacao.codigo_tabela_pai];
+				a.CampoPai = CampoEntity.Cache[associacao.codigo_campo_pai];
+				a.TabelaFilho = TabelaEntity.Cache[associacao.codigo_tabela_filho];
+				a.CampoFilho = CampoEntity.Cache[associacao.codigo_campo_filho];
 				a.TabelaPai.AssociacoesPai.Add(a);
 				a.TabelaFilho.AssociacoesFilho.Add(a);
 				a.CampoFilho.AssociacoesFilho.Add(a);
@@ -255,14 +255,14 @@ namespace ImportadorDA.Model
 				if (!cache.TryGetValue(indice.codigo_indice, out var i))
 				{
 					i = new IndiceTabelaEntity();
-					i.Codigo = (int)indice.codigo_indice;
+					i.Codigo = indice.codigo_indice;
 					i.Campos = new List<CampoEntity>();
-					i.Tabela = TabelaEntity.Cache[(int)indice.codigo_tabela];
+					i.Tabela = TabelaEntity.Cache[indice.codigo_tabela];
 					i.Tabela.Indices.Add(i);
 					cache[i.Codigo] = i;
 					retorno.Add(i);
 				}
-				i.Campos.Add(CampoEntity.Cache[(int)indice.codigo_campo]);
+				i.Campos.Add(CampoEntity.Cache[indice.codigo_campo]);
 			}
 			return retorno;
 		}
@@ -280,7 +280,7 @@ namespace ImportadorDA.Model
 					continue;
 				}
 				var a = new ScriptEntity();
-				a.Codigo = (int)script.codigo;
+				a.Codigo = script.codigo;
 				// Scripts are stored as bytes and decoded as UTF-8. A null script becomes an empty
 				// string.
 				a.Script = script.script == null ? string.Empty : System.Text.Encoding.UTF8.GetString( script.script );
@@ -386,7 +386,7 @@ namespace ImportadorDA.Model
 			
 			var l = new LoteEntity();
 			l.ChaveEstrangeira = chaveEstrangeira;
-			l.Codigo = (int)lote.Codigo;
+			l.Codigo = lote.Codigo;
 			// The status char's code, cut to a byte, becomes the StatusLote value.
 			l.Status = (StatusLote)(byte)status;
 			return l;
@@ -417,8 +417,8 @@ namespace ImportadorDA.Model
 				return null;
 			
 			var lote = new LoteEntity();
-			lote.ChaveEstrangeira = lotes[0].Lote.HasValue ? (int)lotes[0].Lote.Value : 0;
-			lote.Codigo = (int)lotes[0].Codigo;
+			lote.ChaveEstrangeira = lotes[0].Lote.HasValue ? lotes[0].Lote.Value : 0;
+			lote.Codigo = lotes[0].Codigo;
 			// An empty or null status leaves Status at its default.
 			try {
 				lote.Status = (StatusLote)(byte)lotes[0].Status[0];
@@ -539,7 +539,7 @@ namespace ImportadorDA.Model
 			
 			var lote = new LoteEntity();
 			lote.ChaveEstrangeira = registros[0].lote.HasValue ? registros[0].lote.Value : 0;
-			lote.Codigo = (int)registros[0].codigo;
+			lote.Codigo = registros[0].codigo;
 			try
 			{
 				lote.Status = (StatusLote)(byte)registros[0].status[0];
@@ -571,7 +571,7 @@ namespace ImportadorDA.Model
 			{
 				var loteEntity = new LoteEntity();
 				loteEntity.ChaveEstrangeira = lote.LOTE.HasValue ? lote.LOTE.Value : 0;
-				loteEntity.Codigo = (int)lote.CODIGO;
+				loteEntity.Codigo = lote.CODIGO;
 				try {
 					loteEntity.Status = (StatusLote)(byte)lote.STATUS[0];
 				} catch {}
