@@ -364,8 +364,7 @@ namespace ImportadorDA.Model
 		public int ProximoCodigo(string sequencia)
 		{
 			var sqlNext = String.Format(IncrementaSequence_Generator.Sql, sequencia);
-			var codigoNovo = Convert.ToInt32(SelectSqlUniqueResult(sqlNext, null));
-			return codigoNovo;
+			return Convert.ToInt32(SelectSqlUniqueResult(sqlNext, null));
 		}
 
 		/// <summary>
@@ -735,7 +734,7 @@ namespace ImportadorDA.Model
 				using (var session = ImportadorSessionFactory.AbrirSession())
 				{
 					var query = session.CreateSQLQuery(sb.ToString());
-					var resultados = ((NHibernate.IQuery)query).List();
+					var resultados = query.List();
 			
 					// Columns 0 and 1 are CODIGO and CODIGO_CONTROLE, so field values start at
 					// index 2 and must stay in the same order as the SELECT list.
@@ -788,7 +787,7 @@ namespace ImportadorDA.Model
 				using (var session = ImportadorSessionFactory.AbrirSession())
 				{
 					var query = session.CreateSQLQuery(sb.ToString());
-					var resultados = ((NHibernate.IQuery)query).List();
+					var resultados = query.List();
 			
 					for (int i = 0; i < resultados.Count; i++)
 					{
