@@ -170,12 +170,12 @@ namespace ImportadorDA.Controller
 
                         // The session dictionary persists across calls. Every imported table code
                         // is mapped to the most recent batch that carried it.
-                        if (!((Dictionary<string, object>)PluginSharedMemory.Session).ContainsKey("TABELAS_LOTE"))
+                        if (!PluginSharedMemory.Session.ContainsKey("TABELAS_LOTE"))
                         {
-                            ((Dictionary<string, object>)PluginSharedMemory.Session)["TABELAS_LOTE"] = new Dictionary<int, TabelasVerticais.Entity.LoteEntity>();
+                            PluginSharedMemory.Session["TABELAS_LOTE"] = new Dictionary<int, TabelasVerticais.Entity.LoteEntity>();
                         }
 
-                        var dictTabelasLote = (Dictionary<int, TabelasVerticais.Entity.LoteEntity>)((Dictionary<string, object>)PluginSharedMemory.Session)["TABELAS_LOTE"];
+                        var dictTabelasLote = (Dictionary<int, TabelasVerticais.Entity.LoteEntity>)PluginSharedMemory.Session["TABELAS_LOTE"];
 
                         List<TabelaEntity> _tab = new List<TabelaEntity>();
 
@@ -200,7 +200,7 @@ namespace ImportadorDA.Controller
                         aplicada = true;
 
 
-                        ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] = null;
+                        PluginSharedMemory.Session["LotesReprocessar"] = null;
 
                         PluginHost.Host = this;
                         // Scripts run after the commit, so a failing script cannot roll back the
@@ -208,9 +208,9 @@ namespace ImportadorDA.Controller
                         // back through it.
                         ExecutarScripts(tabelas, mensagens);
 
-                        if (((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] != null && ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] is List<int>)
+                        if (PluginSharedMemory.Session["LotesReprocessar"] != null && PluginSharedMemory.Session["LotesReprocessar"] is List<int>)
                         {
-                            List<int> Lotes = (List<int>)((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"];
+                            List<int> Lotes = (List<int>)PluginSharedMemory.Session["LotesReprocessar"];
                             foreach (int l in Lotes)
                             {
                                 ReprocessadorController RP = new ReprocessadorController();
@@ -218,7 +218,7 @@ namespace ImportadorDA.Controller
                             }
                         }
 
-                        ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] = null;
+                        PluginSharedMemory.Session["LotesReprocessar"] = null;
 
                     }
                     catch (Exception ex)
