@@ -179,7 +179,7 @@ namespace ImportadorDA.Controller
             {
                 foreach (var operation in endpoint.Contract.Operations)
                 {
-                    DataContractSerializerOperationBehavior dcs = operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    DataContractSerializerOperationBehavior dcs = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                     if (dcs != null)
                     {
                         // The configured limit is applied per operation to the data contract
