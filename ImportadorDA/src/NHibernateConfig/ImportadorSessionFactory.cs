@@ -13,15 +13,15 @@ namespace ImportadorDA.NHibernateConfig
     /// </summary>
     public class ImportadorSessionFactory
     {
-        private static ISessionFactory session;
+        private static ISessionFactory s_SessionFactory;
         private static readonly object s_Lock = new object();
 
         public static ISessionFactory CreateSession()
         {
             lock (s_Lock)
             {
-                if (session != null)
-                    return session;
+                if (s_SessionFactory != null)
+                    return s_SessionFactory;
 
                 IPersistenceConfigurer configuraConexao;
                 if (CommonConfig.bd.isFirebird)
@@ -42,8 +42,8 @@ namespace ImportadorDA.NHibernateConfig
                        .Mappings(m => m.FluentMappings.Add<ImportadorRepositorioFormaMap>())
                        .Mappings(m => m.FluentMappings.Add<ImportadorTabelasControleMap>());
 
-                session = config.BuildSessionFactory();
-                return session;
+                s_SessionFactory = config.BuildSessionFactory();
+                return s_SessionFactory;
             }
         }
 
