@@ -39,38 +39,38 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     sequencial++;
                 }
                 TabelaExportacao TabelaLinhasTabelaImp = lote.Tabelas.FirstOrDefault(x => x.Descricao == "LINHASTABELAIMP");
-                int indexTerminalDescricao = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("CODIGO"));
+                int indexRouteCodigo = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("CODIGO"));
                 int indexRoutePrevistaExec = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("DATAEXECUCAO"));
                 int indexRoutePrevistaDelta = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("DELTAINICIO"));
                 int indexRouteDescricao = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("DESCRICAO"));
                 // The route's record in LINHASTABELAIMP is found by matching its CODIGO column
                 // against codigoImportador; the planned execution date is read from that record.
-                int indexTerminalDescricaoLT = TabelaLinhasTabelaImp.Registros.FindIndex(x => x.Valores[indexTerminalDescricao].Valor == item.codigoImportador);
-                string RouteDataExec = TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRoutePrevistaExec].Valor;
+                int indexRouteRegistro = TabelaLinhasTabelaImp.Registros.FindIndex(x => x.Valores[indexRouteCodigo].Valor == item.codigoImportador);
+                string RouteDataExec = TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores[indexRoutePrevistaExec].Valor;
                 DateTime dataPrevistaRoute = Convert.ToDateTime(RouteDataExec);
                 int indexRouteCodigoRoutes = TabelaLinhasTabelaImp.Campos.FindIndex(x => x.Equals("CODIGOROUTES"));
                 if (item.Codigo > 0 && indexRouteCodigoRoutes != -1)
                 {
                     // A record may have fewer values than there are fields, so CODIGOROUTES is
                     // appended when its position does not exist yet and overwritten otherwise.
-                    if (TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores.ElementAtOrDefault(indexRouteCodigoRoutes) == null)
-                        TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores.Add(new ValorCampo() { Sequencia = indexRouteCodigoRoutes + 1, Valor = item.Codigo.ToString() });
+                    if (TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores.ElementAtOrDefault(indexRouteCodigoRoutes) == null)
+                        TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores.Add(new ValorCampo() { Sequencia = indexRouteCodigoRoutes + 1, Valor = item.Codigo.ToString() });
                     else
-                        TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRouteCodigoRoutes].Valor = item.Codigo.ToString();
+                        TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores[indexRouteCodigoRoutes].Valor = item.Codigo.ToString();
 
                     Logger.Log($"CODIGOROUTES: {item.Codigo}");
                 }
                 else if (indexRouteCodigoRoutes != -1)
-                    Logger.Log("CODIGOROUTES: " + TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores.ElementAtOrDefault(indexRouteCodigoRoutes)?.Valor);
+                    Logger.Log("CODIGOROUTES: " + TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores.ElementAtOrDefault(indexRouteCodigoRoutes)?.Valor);
 
                 if (indexRouteDescricao != -1 && item.Descricao != null)
                 {
-                    TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRouteDescricao].Valor = item.Descricao;
+                    TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores[indexRouteDescricao].Valor = item.Descricao;
                 }
 
                 if (item.Terminais != null && item.Terminais.Any())
                 {
-                    bool teste = true;
+                    bool primeiroTerminal = true;
                     DateTime proxChegada = DateTime.Now;
                     DateTime proxSaida = DateTime.Now;
                     foreach (Terminais terminals in item.Terminais)
@@ -87,12 +87,12 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                         // The first stop has no predecessor. Each later stop gets one more day
                         // when the previous adjusted time, shifted back by the offset, is still
                         // after this stop's time, which means the schedule crossed midnight.
-                        if (!teste)
+                        if (!primeiroTerminal)
                         {
                             overDueDayArrival = DateTime.Compare(proxChegada.AddDays(overDueDayArrival * -1), terminals.HoraPrevistaChegada) > 0 ? overDueDayArrival + 1 : overDueDayArrival;
                             overDueDaySaida = DateTime.Compare(proxSaida.AddDays(overDueDaySaida * -1), terminals.HoraPrevistaSaida) > 0 ? overDueDaySaida + 1 : overDueDaySaida;
                         }
-                        else { teste = false; }
+                        else { primeiroTerminal = false; }
                         // Dates are shifted only when some offset is nonzero; otherwise the stop
                         // stays as it is and only an arrival later than its departure is
                         // corrected.
@@ -129,7 +129,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                         // DELTAINICIO is read as seconds; a value that is not an integer counts as
                         // 0 and leaves the times unchanged. Example: 900 moves every arrival and
                         // departure 15 minutes later.
-                        timeInSecond = Int32.TryParse(TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRoutePrevistaDelta].Valor, out timeInSecond) ? Int32.Parse(TabelaLinhasTabelaImp.Registros[indexTerminalDescricaoLT].Valores[indexRoutePrevistaDelta].Valor) : 0;
+                        timeInSecond = Int32.TryParse(TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores[indexRoutePrevistaDelta].Valor, out timeInSecond) ? Int32.Parse(TabelaLinhasTabelaImp.Registros[indexRouteRegistro].Valores[indexRoutePrevistaDelta].Valor) : 0;
                         if (timeInSecond != 0)
                         {
                             var resultTimeDelta = TimeSpan.FromSeconds(timeInSecond);
