@@ -86,7 +86,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
                                 // Builds an entity only in memory, without saving it, just to
                                 // carry the code and group used to update the links.
-                                var codigoTerminalProximo = CriarNovaTabelaRepositorio(codigoTerminal,
+                                var terminalRepositorio = CriarNovaTabelaRepositorio(codigoTerminal,
                                                                                        tabelaRepositorio == null ? grupo : tabelaRepositorio.Codigo_Grupo.Value,
                                                                                        Configuracao.CodigoTabelaTerminais,
                                                                                        Configuracao.CampoCodigoTerminais);
@@ -94,15 +94,15 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                                 {
                                     foreach (var enlace in linha.Enlaces)
                                     {
-                                        if (enlace.CodigoTerminalInicial == codigoTerminalProximo.Valor_String)
+                                        if (enlace.CodigoTerminalInicial == terminalRepositorio.Valor_String)
                                         {
-                                            enlace.CodigoGrupoTerminalInicial = codigoTerminalProximo.Codigo_Grupo;
+                                            enlace.CodigoGrupoTerminalInicial = terminalRepositorio.Codigo_Grupo;
                                             // A link whose start and end are the same terminal
                                             // gets both groups set.
                                         }
-                                        if (enlace.CodigoTerminalFinal == codigoTerminalProximo.Valor_String)
+                                        if (enlace.CodigoTerminalFinal == terminalRepositorio.Valor_String)
                                         {
-                                            enlace.CodigoGrupoTerminalFinal = codigoTerminalProximo.Codigo_Grupo;
+                                            enlace.CodigoGrupoTerminalFinal = terminalRepositorio.Codigo_Grupo;
                                             continue;
                                         }
                                     }
