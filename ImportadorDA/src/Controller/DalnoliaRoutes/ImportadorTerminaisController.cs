@@ -177,21 +177,20 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
                                     importadorForma.CentroLongitude = forma.Longitude;
 
-                                    var formaInserida = importadorForma;
                                     // Inserted before the link record, because that record needs
                                     // the shape's new Codigo.
-                                    DAO.InserirForma(formaInserida);
+                                    DAO.InserirForma(importadorForma);
 
                                     var repositorioForma = new ImportadorRepositorioForma()
                                     {
                                         Apagado = "F",
-                                        CodigoForma = formaInserida.Codigo,
+                                        CodigoForma = importadorForma.Codigo,
                                         CodigoGrupo = int.Parse(tabelaRepositorioCodigo.Codigo_Grupo.ToString()),
                                     };
 
                                     DAO.InserirRepositorioForma(repositorioForma);
 
-                                    Logger.Log("Forma " + formaInserida.Identificador + " - " + formaInserida.Descricao + ", inserida com sucesso!!!");
+                                    Logger.Log("Forma " + importadorForma.Identificador + " - " + importadorForma.Descricao + ", inserida com sucesso!!!");
 
                                 });
                             }
@@ -214,7 +213,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
         private ImportadorEntidade CriarNovaTabelaRepositorio(string campoTerminal, int? codigoGrupo, int? codigoTabela, int? codigoCampo)
         {
-            var tabelaRepositorio = new ImportadorEntidade()
+            return new ImportadorEntidade()
             {
                 Codigo_Grupo = codigoGrupo,
                 Apagado = "F",
@@ -222,8 +221,6 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                 Codigo_Campo = codigoCampo,
                 Valor_String = campoTerminal
             };
-
-            return tabelaRepositorio;
         }
     }
 }
