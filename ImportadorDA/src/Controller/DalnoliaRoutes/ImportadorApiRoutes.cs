@@ -61,7 +61,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     // Column positions are found by exact name. A missing column gives -1, and
                     // indexing with it throws, which the constructor logs.
                     var indexOfValuesCodigo = table.Campos.FindIndex(x => x.Equals("CODIGO"));
-                    var indexOfValues = table.Campos.FindIndex(x => x.Equals("CODIGOLINHA"));
+                    var indexOfValuesLinha = table.Campos.FindIndex(x => x.Equals("CODIGOLINHA"));
                     var indexOfValuesTabela = table.Campos.FindIndex(x => x.Equals("CODIGOTABELA"));
                     var indexOfValuesJornada = table.Campos.FindIndex(x => x.Equals("CODIGOJORNADA"));
                     var indexOfValuesExecucao = table.Campos.FindIndex(x => x.Equals("DATAEXECUCAO"));
@@ -84,7 +84,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                     {
                         var newRota = new Rota();
                         newRota.codigoImportador = ValoresLinhas[indexOfValuesCodigo].Valor.ToString();
-                        newRota.Linha = ValoresLinhas[indexOfValues].Valor.ToString();
+                        newRota.Linha = ValoresLinhas[indexOfValuesLinha].Valor.ToString();
                         newRota.Tabela = ValoresLinhas[indexOfValuesTabela].Valor.ToString();
                         newRota.Jornada = ValoresLinhas[indexOfValuesJornada].Valor.ToString();
                         // Dates that cannot be parsed fall back to a fixed placeholder date, not
