@@ -17,9 +17,9 @@ namespace ImportadorDA.Contract
         {
             Enlaces = new List<ValorEnlace>();
         }
-        public void AddEnlace(ValorEnlace enlance)
+        public void AddEnlace(ValorEnlace enlace)
         {
-            Enlaces.Add(enlance);
+            Enlaces.Add(enlace);
         }
     }
 
