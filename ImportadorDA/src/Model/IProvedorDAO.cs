@@ -47,6 +47,6 @@ namespace ImportadorDA.Model
         int BuscarCodigoGrupoTerminal(int codigoTabela, int codigoCampo, string codigoTerminal);
         void InserirLinha(ImportadorLinha linha);
         void InserirLinhaEnlace(ImportadorLinhaEnlace enlace);
-        void InserirLinhaEnlaceItinerario(ImportadorLinhaEnlaceItinerario itinirario);
+        void InserirLinhaEnlaceItinerario(ImportadorLinhaEnlaceItinerario itinerario);
     }
 }
