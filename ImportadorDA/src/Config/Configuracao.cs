@@ -214,11 +214,7 @@ namespace ImportadorDA.Config
         {
             get
             {
-                string url = string.Empty;                
-
-                url = ConfigurationManager.AppSettings["UrlApi"];
-                
-                return url;
+                return ConfigurationManager.AppSettings["UrlApi"];
             }
         }
 
@@ -226,11 +222,7 @@ namespace ImportadorDA.Config
         {
             get
             {
-                string token = string.Empty;
-
-                token = ConfigurationManager.AppSettings["TokenRoutes"];
-
-                return token;
+                return ConfigurationManager.AppSettings["TokenRoutes"];
             }
         }
 
