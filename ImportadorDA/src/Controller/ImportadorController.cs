@@ -821,7 +821,6 @@ namespace ImportadorDA.Controller
             }
             catch (Exception ex)
             {
-                string t = ex.StackTrace;
                 throw ex;
             }
         }

@@ -201,7 +201,7 @@ namespace ImportadorDA.Controller
                         {
                             // Parsing uses the current culture, so accepted date and number
                             // formats depend on the machine's regional settings.
-                            DateTime dt = DateTime.Parse(valor.Valor);
+                            DateTime.Parse(valor.Valor);
                         }
                         catch
                         {
@@ -215,7 +215,7 @@ namespace ImportadorDA.Controller
                         tipoCampo = "número real";
                         try
                         {
-                            double dbl = Double.Parse(valor.Valor);
+                            Double.Parse(valor.Valor);
                         }
                         catch
                         {
@@ -231,7 +231,7 @@ namespace ImportadorDA.Controller
                         {
                             // Values outside the Int32 range, such as 3000000000, fail as not an
                             // integer.
-                            int inte = Int32.Parse(valor.Valor);
+                            Int32.Parse(valor.Valor);
                         }
                         catch
                         {

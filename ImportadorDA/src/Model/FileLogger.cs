@@ -51,7 +51,7 @@ namespace ImportadorDA.Model
                 dirLog = Path.Combine(dirLog, "ImportadorTabelas");
             }
 
-            DirectoryInfo directory = Directory.CreateDirectory(dirLog);
+            Directory.CreateDirectory(dirLog);
 
             streamLog = AbrirArquivo(dirLog, "Log.txt");
             streamAssert = AbrirArquivo(dirLog, "Assert.txt");
