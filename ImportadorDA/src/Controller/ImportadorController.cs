@@ -57,7 +57,7 @@ namespace ImportadorDA.Controller
                 if (indexVeiculo == -1 && indexMotorista == -1)
                 {
                     Logger.Log("Buscando Planejamento na Api de Integracao");
-                    var iar = new DalnoliaRoutes.ImportadorApiRoutes(lote);
+                    new DalnoliaRoutes.ImportadorApiRoutes(lote);
                 }
             }
 
@@ -153,7 +153,7 @@ namespace ImportadorDA.Controller
                             {
                                 // The constructor is called only for its side effects on DAO and
                                 // lote. The instance is never used afterwards.
-                                DalnoliaRoutes.ImportadorTerminaisController ctrl = new DalnoliaRoutes.ImportadorTerminaisController(DAO, lote);
+                                new DalnoliaRoutes.ImportadorTerminaisController(DAO, lote);
                                 if (lote.Linhas != null)
                                 {
                                     var LinhasEnlace = lote.Linhas.Select(x => x.Enlaces).ToList();

@@ -159,7 +159,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
                             lote.Tabelas.Add(new TabelaExportacao() { Descricao = "LINHASTERMINAISIMP", Campos = campos, Registros = listRegistros });
                         }
 
-                        var ObjetoPlanejamento = new ProcessaObjetoPlanejamento(lote, responseData);
+                        new ProcessaObjetoPlanejamento(lote, responseData);
                     }
                     else
                     {
