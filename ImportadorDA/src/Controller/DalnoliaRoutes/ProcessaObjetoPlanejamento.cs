@@ -19,7 +19,7 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
         public ProcessaObjetoPlanejamento(LoteExportacao lote, String json)
         {
             ListaRota routes = JsonConvert.DeserializeObject<ListaRota>(json);
-            Dictionary<string, int> dicionarioTerminais = new Dictionary<string, int>();
+            Dictionary<string, int> dicionarioRotas = new Dictionary<string, int>();
             int sequencial = 1;
             // Iterates over a copy so duplicates can be removed from routes.Rota inside the loop;
             // a removed duplicate still runs the rest of this body.
@@ -29,13 +29,13 @@ namespace ImportadorDA.Controller.DalnoliaRoutes
 
                 // Routes are keyed by codigoImportador; only the first occurrence of each key
                 // stays in routes.Rota.
-                if (dicionarioTerminais.ContainsKey(item.codigoImportador))
+                if (dicionarioRotas.ContainsKey(item.codigoImportador))
                 {
                     routes.Rota.Remove(item);
                 }
                 else
                 {
-                    dicionarioTerminais.Add(item.codigoImportador, sequencial);
+                    dicionarioRotas.Add(item.codigoImportador, sequencial);
                     sequencial++;
                 }
                 TabelaExportacao TabelaLinhasTabelaImp = lote.Tabelas.FirstOrDefault(x => x.Descricao == "LINHASTABELAIMP");
