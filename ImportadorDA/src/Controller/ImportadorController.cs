@@ -57,7 +57,7 @@ namespace ImportadorDA.Controller
                 if (indexVeiculo == -1 && indexMotorista == -1)
                 {
                     Logger.Log("Buscando Planejamento na Api de Integracao");
-                    var iar = new DalnoliaRoutes.ImportadorApiRoutes(lote);
+                    new DalnoliaRoutes.ImportadorApiRoutes(lote);
                 }
             }
 
@@ -153,7 +153,7 @@ namespace ImportadorDA.Controller
                             {
                                 // The constructor is called only for its side effects on DAO and
                                 // lote. The instance is never used afterwards.
-                                DalnoliaRoutes.ImportadorTerminaisController ctrl = new DalnoliaRoutes.ImportadorTerminaisController(DAO, lote);
+                                new DalnoliaRoutes.ImportadorTerminaisController(DAO, lote);
                                 if (lote.Linhas != null)
                                 {
                                     var LinhasEnlace = lote.Linhas.Select(x => x.Enlaces).ToList();
@@ -170,12 +170,12 @@ namespace ImportadorDA.Controller
 
                         // The session dictionary persists across calls. Every imported table code
                         // is mapped to the most recent batch that carried it.
-                        if (!((Dictionary<string, object>)PluginSharedMemory.Session).ContainsKey("TABELAS_LOTE"))
+                        if (!PluginSharedMemory.Session.ContainsKey("TABELAS_LOTE"))
                         {
-                            ((Dictionary<string, object>)PluginSharedMemory.Session)["TABELAS_LOTE"] = new Dictionary<int, TabelasVerticais.Entity.LoteEntity>();
+                            PluginSharedMemory.Session["TABELAS_LOTE"] = new Dictionary<int, TabelasVerticais.Entity.LoteEntity>();
                         }
 
-                        var dictTabelasLote = (Dictionary<int, TabelasVerticais.Entity.LoteEntity>)((Dictionary<string, object>)PluginSharedMemory.Session)["TABELAS_LOTE"];
+                        var dictTabelasLote = (Dictionary<int, TabelasVerticais.Entity.LoteEntity>)PluginSharedMemory.Session["TABELAS_LOTE"];
 
                         List<TabelaEntity> _tab = new List<TabelaEntity>();
 
@@ -200,7 +200,7 @@ namespace ImportadorDA.Controller
                         aplicada = true;
 
 
-                        ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] = null;
+                        PluginSharedMemory.Session["LotesReprocessar"] = null;
 
                         PluginHost.Host = this;
                         // Scripts run after the commit, so a failing script cannot roll back the
@@ -208,9 +208,9 @@ namespace ImportadorDA.Controller
                         // back through it.
                         ExecutarScripts(tabelas, mensagens);
 
-                        if (((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] != null && ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] is List<int>)
+                        if (PluginSharedMemory.Session["LotesReprocessar"] != null && PluginSharedMemory.Session["LotesReprocessar"] is List<int>)
                         {
-                            List<int> Lotes = (List<int>)((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"];
+                            List<int> Lotes = (List<int>)PluginSharedMemory.Session["LotesReprocessar"];
                             foreach (int l in Lotes)
                             {
                                 ReprocessadorController RP = new ReprocessadorController();
@@ -218,7 +218,7 @@ namespace ImportadorDA.Controller
                             }
                         }
 
-                        ((Dictionary<string, object>)PluginSharedMemory.Session)["LotesReprocessar"] = null;
+                        PluginSharedMemory.Session["LotesReprocessar"] = null;
 
                     }
                     catch (Exception ex)
@@ -821,7 +821,6 @@ namespace ImportadorDA.Controller
             }
             catch (Exception ex)
             {
-                string t = ex.StackTrace;
                 throw ex;
             }
         }
