@@ -59,7 +59,7 @@ namespace PluginImportacaoPeldavik.Controller
                         List<TabelaFisicaLinhasTerminais> terminaisSuprimidos = new List<TabelaFisicaLinhasTerminais>();
                         List<TabelaFisicaLinhasTerminais> terminaisAtual = null;
                         List<TabelaFisicaVeiculosAlarmes> veiculosAlarmes = new List<TabelaFisicaVeiculosAlarmes>();
-                        List<TabelaFisicaVeiculosAlarmes_Inf_Din> veiculosAfarmesInfDin = new List<TabelaFisicaVeiculosAlarmes_Inf_Din>();
+                        List<TabelaFisicaVeiculosAlarmes_Inf_Din> veiculosAlarmesInfDin = new List<TabelaFisicaVeiculosAlarmes_Inf_Din>();
                         int totalTerminaisSuprimidos = 0;
 
 
@@ -131,7 +131,7 @@ namespace PluginImportacaoPeldavik.Controller
 
                             if (terminaisAtual.Count > 0)
                             {
-                                ManipulaAlarmesController.ValidarAlarmes(m_DAO, terminaisAtual[0].codigo_linhas_tabelas, codigosTerminaisAtual, suprimirPrimeiro, suprimirUltimo, ref veiculosAlarmes, ref veiculosAfarmesInfDin);
+                                ManipulaAlarmesController.ValidarAlarmes(m_DAO, terminaisAtual[0].codigo_linhas_tabelas, codigosTerminaisAtual, suprimirPrimeiro, suprimirUltimo, ref veiculosAlarmes, ref veiculosAlarmesInfDin);
                             }
 
                             if (alterada)
@@ -152,7 +152,7 @@ namespace PluginImportacaoPeldavik.Controller
                             m_DAO.AtualizarTerminal(terminal);
                         foreach (var alarme in veiculosAlarmes)
                             m_DAO.AtualizarVeiculosAlarmes(alarme);
-                        foreach (var alarmeInfDin in veiculosAfarmesInfDin)
+                        foreach (var alarmeInfDin in veiculosAlarmesInfDin)
                             m_DAO.AtualizarVeiculosAlarmesInfDin(alarmeInfDin);
 
                         m_DAO.AplicarTransacao();
