@@ -16,11 +16,11 @@ namespace PluginImportacaoPeldavik.Controller.Lote
         private IProvedorDAO m_DAO;
         private IndiceEntity m_Indice;
         private TabelasVerticais.Entity.LoteEntity m_lote;
-        public PlanejamentoController(IProvedorDAO daoLote, IndiceEntity indice, TabelasVerticais.Entity.LoteEntity m_lote)
+        public PlanejamentoController(IProvedorDAO daoLote, IndiceEntity indice, TabelasVerticais.Entity.LoteEntity lote)
         {
             this.m_DAO = daoLote;
             this.m_Indice = indice;
-            this.m_lote = m_lote;
+            this.m_lote = lote;
         }
 
         /// <summary>
