@@ -117,16 +117,16 @@ namespace PluginImportacaoPeldavik.Controller
                     operacao.codigo_operacao, operacao.codigo_linha_tabela, operacao.codigo));
                 Logger.Debug(string.Format("Início: {0:G}, fim: {1:G}", inicio, fim));
 
-                TabelaFisicaOperacaoRealizada source = new TabelaFisicaOperacaoRealizada();
-                source.codigo_linha_tabela = operacao.codigo_linha_tabela;
-                source.codigo_operacao = operacao.codigo_operacao;
-                source.codigo_veiculo = operacao.codigo_veiculo;
-                source.data_hora_ini = inicio;
-                source.data_hora_fim = fim;
-                source.data_hora_ultima_atualizacao = operacao.data_hora_ultima_atualizacao;
-                source.codigo_origem = operacao.codigo;
-                source.apagado = "F";
-                return source;
+                TabelaFisicaOperacaoRealizada clone = new TabelaFisicaOperacaoRealizada();
+                clone.codigo_linha_tabela = operacao.codigo_linha_tabela;
+                clone.codigo_operacao = operacao.codigo_operacao;
+                clone.codigo_veiculo = operacao.codigo_veiculo;
+                clone.data_hora_ini = inicio;
+                clone.data_hora_fim = fim;
+                clone.data_hora_ultima_atualizacao = operacao.data_hora_ultima_atualizacao;
+                clone.codigo_origem = operacao.codigo;
+                clone.apagado = "F";
+                return clone;
             }
             finally
             {
