@@ -48,25 +48,25 @@ namespace PluginImportacaoPeldavik.Controller
             Lat1 = DegToRad(Lat1);
             Lat2 = DegToRad(Lat2);
 
-            Double L, tanu1, tanu2, lambda, alpha, sigma,
-            sinSigma, cosSigma, cossqAlpha, C;
+            Double L, U1, U2, lambda, sinAlpha, sigma,
+            sinSigma, cosSigma, cos2SigmaM, C;
 
             L = Lon2 - Lon1;
-            tanu1 = Math.Atan(0.99664718933526 * Math.Tan(Lat1));
-            tanu2 = Math.Atan(0.99664718933526 * Math.Tan(Lat2));
+            U1 = Math.Atan(0.99664718933526 * Math.Tan(Lat1));
+            U2 = Math.Atan(0.99664718933526 * Math.Tan(Lat2));
 
             lambda = L;
             int iterations = 1; // loop counter
             // The tiny offsets keep the products from being exactly zero at the poles or the
             // equator.
-            Double cosU1 = Math.Cos(tanu1) + 0.000000000000001;
-            Double sinU1 = Math.Sin(tanu1) + 0.000000000000001;
-            Double sinU2 = Math.Sin(tanu2);
-            Double cosU2 = Math.Cos(tanu2);
+            Double cosU1 = Math.Cos(U1) + 0.000000000000001;
+            Double sinU1 = Math.Sin(U1) + 0.000000000000001;
+            Double sinU2 = Math.Sin(U2);
+            Double cosU2 = Math.Cos(U2);
             Double x;
             Double sinLambda;
             Double cosLambda;
-            Double abs;
+            Double cosSqAlpha;
 
             do
             {
@@ -78,33 +78,33 @@ namespace PluginImportacaoPeldavik.Controller
 
                 cosSigma = sinU1 * sinU2 + cosU1 * cosU2 * cosLambda;
                 sigma = Math.Atan2(sinSigma, cosSigma);
-                alpha = cosU1 * cosU2 * sinLambda / sinSigma;
-                abs = (1 + alpha) * (1 - alpha);
+                sinAlpha = cosU1 * cosU2 * sinLambda / sinSigma;
+                cosSqAlpha = (1 + sinAlpha) * (1 - sinAlpha);
                 // When the squared-cosine term is near zero (equatorial lines), the division is
                 // skipped and the term is set to 0.
-                if (Math.Abs(abs) < MinNumber)
-                    cossqAlpha = 0;
+                if (Math.Abs(cosSqAlpha) < MinNumber)
+                    cos2SigmaM = 0;
                 else
-                    cossqAlpha = cosSigma - 2 * sinU1 * sinU2 / abs;
+                    cos2SigmaM = cosSigma - 2 * sinU1 * sinU2 / cosSqAlpha;
 
-                C = 0.00020955066654625 * abs * (4 + F * (4 - 3 * abs));
+                C = 0.00020955066654625 * cosSqAlpha * (4 + F * (4 - 3 * cosSqAlpha));
 
-                Double sigmaM5 = Math.Pow(cossqAlpha, 2);
+                Double sigmaM5 = Math.Pow(cos2SigmaM, 2);
 
-                lambda = L + (1 - C) * F * alpha * (sigma + C * sinSigma * (cossqAlpha + C * cosSigma * (-1 + 2 * sigmaM5)));
+                lambda = L + (1 - C) * F * sinAlpha * (sigma + C * sinSigma * (cos2SigmaM + C * cosSigma * (-1 + 2 * sigmaM5)));
 
                 iterations++;
             }
             while (!((iterations >= MaxI) || (Math.Abs(lambda - x) <= epsilon)));
 
-            x = (0.00673949674227 * abs);
+            x = (0.00673949674227 * cosSqAlpha);
 
             Double A = 1 + x / 16384 * (4096 + x * (-768 + x * (320 - 175 * x)));
             Double B = x / 1024 * (256 + x * (-128 + x * (74 - 47 * x)));
 
-            Double sigmaM =  (Math.Pow(cossqAlpha, 2));
+            Double sigmaM =  (Math.Pow(cos2SigmaM, 2));
             
-            Double deltaSigma = B * sinSigma * (cossqAlpha + B / 4 * ((-1 + 2 * sigmaM) * cosSigma - B / 6 * (-3 + 4 * Math.Pow(sinSigma, 2)) * (-3 + 4 * sigmaM) * cossqAlpha));
+            Double deltaSigma = B * sinSigma * (cos2SigmaM + B / 4 * ((-1 + 2 * sigmaM) * cosSigma - B / 6 * (-3 + 4 * Math.Pow(sinSigma, 2)) * (-3 + 4 * sigmaM) * cos2SigmaM));
 
             // Distance in metres is the semi-minor axis times A times the corrected arc.
             dist = b * A * (sigma - deltaSigma);
