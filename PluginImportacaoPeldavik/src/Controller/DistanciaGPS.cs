@@ -97,7 +97,7 @@ namespace PluginImportacaoPeldavik.Controller
             }
             while (!((iterations >= MaxI) || (Math.Abs(lambda - x) <= epsilon)));
 
-            x = (0.00673949674227 * cosSqAlpha);
+            x = (ep_Sqr * cosSqAlpha);
 
             Double A = 1 + x / 16384 * (4096 + x * (-768 + x * (320 - 175 * x)));
             Double B = x / 1024 * (256 + x * (-128 + x * (74 - 47 * x)));
