@@ -210,9 +210,7 @@ namespace PluginImportacaoPeldavik.Controller
             if (horaTermino < new DateTime(1900, 1, 1) || horaInicio > horaTermino)
                 horaTermino = DateTime.MaxValue;
 
-            var intervalizados = terminais.FindAll(x => x.hora_prevista_chegada >= horaInicio && x.hora_prevista_saida <= horaTermino);
-
-            return intervalizados;
+            return terminais.FindAll(x => x.hora_prevista_chegada >= horaInicio && x.hora_prevista_saida <= horaTermino);
         }
 
         /// <summary>

@@ -184,9 +184,7 @@ namespace PluginImportacaoPeldavik.Controller
         //Carrega os cobradores do fcv
         private List<TabelaFisicaLinhasCobradores> CarregarCobradoresRange(TabelaFisicaLinhasTabelas fcvAtual, RegistroHorizontalEntity registro)
         {
-            List<TabelaFisicaLinhasCobradores> listaCobradores = m_DAO.CarregarCobradores(fcvAtual.codigo);
-
-            return listaCobradores;
+            return m_DAO.CarregarCobradores(fcvAtual.codigo);
         }
 
         private TabelaFisicaLinhasTabelas CarregarFCVAtual(RegistroHorizontalEntity registro)

@@ -290,9 +290,8 @@ namespace PluginImportacaoPeldavik.Controller
             List<TabelaFisicaLinhasMotorista> motoristas = m_DAO.CarregarMotoristas(fcvAtual.codigo);
             DateTime horaInicio = DateTime.Parse(registro.ValoresNome[Config.Configuracao.TabelaLINHASMOTORISTAIMP.NM_CAMPO_ENTRADAPREVISTA]);
             DateTime horaTermino = DateTime.Parse(registro.ValoresNome[Config.Configuracao.TabelaLINHASMOTORISTAIMP.NM_CAMPO_SAIDAPREVISTA]);
-            var motoristasRange = motoristas;
 
-            return motoristasRange;
+            return motoristas;
         }
 
         /// <summary>
