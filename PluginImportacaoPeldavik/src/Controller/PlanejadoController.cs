@@ -527,8 +527,7 @@ namespace PluginImportacaoPeldavik.Controller
                     {
                         // Indice must contain '$', or Substring(0, -1) throws. The part before '$'
                         // is matched against entity keys, and the parent is 0 when no key matches.
-                        int retorno = planejamento.Entidades.Where(x => x.Chave.Valor.Equals(entidade.Indice.Substring(0, entidade.Indice.IndexOf('$')))).Select(J => J.Chave.Codigo).FirstOrDefault();
-                        insert.codigo_pk_pai = retorno;
+                        insert.codigo_pk_pai = planejamento.Entidades.Where(x => x.Chave.Valor.Equals(entidade.Indice.Substring(0, entidade.Indice.IndexOf('$')))).Select(J => J.Chave.Codigo).FirstOrDefault();
                         dao.InserirRegistro(insert);
                     }
                     else if ((Configuracao.CodigoTabelaVerticalCadastroJornadaCampoDescricao > 0) &&
