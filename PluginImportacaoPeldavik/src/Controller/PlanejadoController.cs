@@ -253,12 +253,12 @@ namespace PluginImportacaoPeldavik.Controller
                         var insert = new TabelaFisicaEnlaces
                         {
                             apagado = "F",
-                            codigogrupoentidadefim = (Int32?)enlace.TerminalFinal,
-                            codigogrupoentidadeini = (Int32?)enlace.TerminalInicial,
-                            codigolinha = (Int32?)enlace.CodigoLinha,
+                            codigogrupoentidadefim = enlace.TerminalFinal,
+                            codigogrupoentidadeini = enlace.TerminalInicial,
+                            codigolinha = enlace.CodigoLinha,
                             descricao = enlace.Descricao,
                             identificador = enlace.Identificador,
-                            distanciatotal = (Int32?)enlace.DistanciaTotal,
+                            distanciatotal = enlace.DistanciaTotal,
                             vigencia_ate = default(DateTime?),
                             identificador_guid = Guid.NewGuid().ToString(),
                             vigencia_de = DateTime.Now,
