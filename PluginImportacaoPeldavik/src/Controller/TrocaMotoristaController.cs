@@ -142,7 +142,7 @@ namespace PluginImportacaoPeldavik.Controller
                                 // The first terminal is taken from the list as it is returned,
                                 // before the sort below (0 when the trip has none). Its code is
                                 // excluded from the handover logic further down.
-                                primeiroTerminal = (int)ListaTerm.Select((x) => x.codigo).FirstOrDefault();
+                                primeiroTerminal = ListaTerm.Select((x) => x.codigo).FirstOrDefault();
                             }
                             ListaTerm = ListaTerm.OrderBy((x) => x.hora_prevista_chegada).ToList();
                             // A terminal is in range only if its arrival is at or after the new
