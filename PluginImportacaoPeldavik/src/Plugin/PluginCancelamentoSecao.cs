@@ -53,7 +53,7 @@ namespace PluginImportacaoPeldavik.Plugin
         {
             // The session object is cast to a dictionary and the code unboxed straight to int, so
             // a missing key or a value of another type throws before the controller runs.
-            Configuracao.CodigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+            Configuracao.CodigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
             CancelamentoSecaoController controller = new CancelamentoSecaoController();
             return controller.ProcessarLote(lote, out mensagem);
         }

@@ -54,8 +54,8 @@ namespace PluginImportacaoPeldavik.Plugin
         {
             // Both company codes are set before PlanejadoController is created; if either key is
             // absent from the session, the lookup throws and the batch is not handled.
-            Configuracao.CodigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
-            Configuracao.CodigoEmpresa_Planejamento = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa_Planejamento"];
+            Configuracao.CodigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
+            Configuracao.CodigoEmpresa_Planejamento = (int)PluginSharedMemory.Session["CodigoEmpresa_Planejamento"];
             PlanejadoController controller = new PlanejadoController();
 
             // The json argument is passed only on this path; the other plug-ins ignore it.

@@ -53,7 +53,7 @@ namespace PluginImportacaoPeldavik.Plugin
         {
             // Configuracao.CodigoEmpresa is written here on each batch, and the controller is only
             // built after it is set.
-            Configuracao.CodigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+            Configuracao.CodigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
             TrocaCobradorController controller = new TrocaCobradorController();
 
             return controller.ProcessarLote(lote, out mensagem);

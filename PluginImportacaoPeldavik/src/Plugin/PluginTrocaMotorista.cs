@@ -53,7 +53,7 @@ namespace PluginImportacaoPeldavik.Plugin
         {
             // The key must be present in the shared session with an int value; otherwise the cast
             // or lookup throws and no batch is processed.
-            Configuracao.CodigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+            Configuracao.CodigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
             TrocaMotoristaController controller = new TrocaMotoristaController();
 
             return controller.ProcessarLote(lote, out mensagem);

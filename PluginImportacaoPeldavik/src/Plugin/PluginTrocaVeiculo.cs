@@ -53,7 +53,7 @@ namespace PluginImportacaoPeldavik.Plugin
         {
             // The company code must come from the shared session as an int before the controller
             // runs, since the value is unboxed directly.
-            Configuracao.CodigoEmpresa = (int)((Dictionary<string, object>)PluginSharedMemory.Session)["CodigoEmpresa"];
+            Configuracao.CodigoEmpresa = (int)PluginSharedMemory.Session["CodigoEmpresa"];
             TrocaVeiculoController controller = new TrocaVeiculoController();
             
             return controller.ProcessarLote(lote, out mensagem);
